@@ -1,0 +1,54 @@
+using System;
+using Elledex.Convention.Models;
+using Elledex.LisDataTransfer.Modes;
+
+namespace Elledex.LisDataTransfer.Validator
+{
+  /// <summary>
+  /// Validates the SPECIMEN_DATE column. The correction map is loaded, but Validate only passes the
+  /// raw text through.
+  /// </summary>
+  public class SpecimenDateColumnValidator : BaseColumnValidator
+  {
+    private System.Collections.Generic.IDictionary<string, CorrectFieldValueModel> _correctValueDict;
+
+    /// <summary>
+    /// Called from the base constructor, so the field is still null here and the map loads once per
+    /// instance.
+    /// </summary>
+    protected override void InitResources()
+    {
+      base.InitResources();
+
+      if (this._correctValueDict == null)
+      {
+        using (System.Data.SQLite.SQLiteConnection dbConnection = base.OpenStandardDatabase())
+        {
+          this._correctValueDict = base.GetCorrectValueMapDictByFieldName("SPECIMEN_DATE", dbConnection);
+        }
+      }
+    }
+
+    protected override LisColumnValidatorInfo BuildValidatorInfoInstance()
+    {
+      return new LisColumnValidatorInfo
+      {
+        Id = "9BB4A198-3EC3-4BE6-A1EC-AB0E8DAD3962", ColumnName = "SPECIMEN_DATE", Name = "标本日期字段", Comment = "标本日期字段校验器，支持丰富的LIS年龄格式，支持汉字。", Version = "1.0"
+      };
+    }
+
+    /// <summary>
+    /// Whitespace-only input counts as empty. Any other value comes back with only RawValue set.
+    /// </summary>
+    public override LisColumnValidateResult Validate(object rawValue)
+    {
+      if (ValueIsNullOrEmpty(rawValue))
+      {
+        return LisColumnValidateResult.NullOrEmptyResult;
+      }
+      LisColumnValidateResult result = new LisColumnValidateResult {RawValue = rawValue.ToString()};
+
+      return result;
+    }
+  }
+}
