@@ -1,4 +1,4 @@
-using Elledex.Convention.Models;
+using AgeModel = Elledex.Convention.Models.AgeModel;
 using Elledex.Convention.Services;
 using Elledex.LisDataTransfer.Modes;
 using Elledex.Plugins.Core;

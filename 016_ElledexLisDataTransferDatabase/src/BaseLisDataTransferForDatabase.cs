@@ -187,17 +187,17 @@ namespace Elledex.LisDataTransfer.Database
             // never reached.
             if (TableExists("T_VERSION") == false)
             {
-                return CheckServerResult.MissingDatabaseVersionTable;
+                return CheckServerResult.TableVersionNotFound;
             }
 
             if (TableExists("T_CASE") == false)
             {
-                return CheckServerResult.MissingMasterTable;
+                return CheckServerResult.TableCaseIsNotFound;
             }
 
             if (TableExists("T_CASE_TESTRESULT") == false)
             {
-                return CheckServerResult.MissingDetailsTable;
+                return CheckServerResult.TableCaseTestResultIsNotFound;
             }
 
             var regInfo = GetRegisterInfo();
@@ -212,11 +212,11 @@ namespace Elledex.LisDataTransfer.Database
             {
                 if (hasData)
                 {
-                    return CheckServerResult.CorrectVersionWithData;
+                    return CheckServerResult.VersionIsEqualWithData;
                 }
                 else
                 {
-                    return CheckServerResult.CorrectVersion;
+                    return CheckServerResult.VersionIsEqualNoData;
                 }
             }
             else // 版本不一致
@@ -228,22 +228,22 @@ namespace Elledex.LisDataTransfer.Database
                 {
                     if (hasData)
                     {
-                        return CheckServerResult.CompatibleVersionWithData;
+                        return CheckServerResult.VersionIsCompatibleWithData;
                     }
                     else
                     {
-                        return CheckServerResult.CompatibleVersion;
+                        return CheckServerResult.VersionIsCompatibleNoData;
                     }
                 }
                 else
                 {
                     if (hasData)
                     {
-                        return CheckServerResult.IncompatibleVersionWithData;
+                        return CheckServerResult.VersionIsNotCompatibleWithData;
                     }
                     else
                     {
-                        return CheckServerResult.IncompatibleVersion;
+                        return CheckServerResult.VersionIsNotCompatibleNoData;
                     }
                 }
             }
@@ -285,18 +285,18 @@ namespace Elledex.LisDataTransfer.Database
             // Failed.
             switch (checkResult)
             {
-                case CheckServerResult.CorrectVersion:
-                case CheckServerResult.CorrectVersionWithData:
+                case CheckServerResult.VersionIsEqualNoData:
+                case CheckServerResult.VersionIsEqualWithData:
                     return ConnectResult.Success;
-                case CheckServerResult.CompatibleVersion:
-                case CheckServerResult.CompatibleVersionWithData:
-                    return ConnectResult.DbVersionCompatibled;
-                case CheckServerResult.IncompatibleVersion:
-                case CheckServerResult.IncompatibleVersionWithData:
-                    return ConnectResult.DbVersionIncompatibled;
-                case CheckServerResult.MissingDatabaseVersionTable:
-                case CheckServerResult.MissingMasterTable:
-                case CheckServerResult.MissingDetailsTable:
+                case CheckServerResult.VersionIsCompatibleNoData:
+                case CheckServerResult.VersionIsCompatibleWithData:
+                    return ConnectResult.VersionIsCompatible;
+                case CheckServerResult.VersionIsNotCompatibleNoData:
+                case CheckServerResult.VersionIsNotCompatibleWithData:
+                    return ConnectResult.VersionIsNotCompatible;
+                case CheckServerResult.TableVersionNotFound:
+                case CheckServerResult.TableCaseIsNotFound:
+                case CheckServerResult.TableCaseTestResultIsNotFound:
                     {
                         if (initServerIfServerIsBlank)
                         {
@@ -304,20 +304,20 @@ namespace Elledex.LisDataTransfer.Database
                             // checking the schema again.
                             if (InitServer(true) == InitServerResult.Success)
                             {
-                                return ConnectResult.DbBlankInitSuccess;
+                                return ConnectResult.AutoInitializeDatabaseSuccess;
                             }
                             else
                             {
-                                return ConnectResult.DbBlankInitFailed;
+                                return ConnectResult.AutoInitializeDatabaseFailed;
                             }
                         }
                         else
                         {
-                            return ConnectResult.DbIsBlank;
+                            return ConnectResult.NeedInitializeDatabase;
                         }
                     }
                 case CheckServerResult.DbIsBlank:
-                    return ConnectResult.DbIsBlank;
+                    return ConnectResult.NeedInitializeDatabase;
                 default:
                     return ConnectResult.Failed;
             }
@@ -1006,27 +1006,27 @@ namespace Elledex.LisDataTransfer.Database
             var checkResult = CheckServer();
             // A schema that already has the registered version is left untouched, whether or not
             // it holds data.
-            if (checkResult == CheckServerResult.CorrectVersion || checkResult == CheckServerResult.CorrectVersionWithData)
+            if (checkResult == CheckServerResult.VersionIsEqualNoData || checkResult == CheckServerResult.VersionIsEqualWithData)
             {
-                return InitServerResult.KeepVersion;
+                return InitServerResult.NoNeedUpgrade;
             }
-            else if (checkResult == CheckServerResult.MissingDatabaseVersionTable
-                || checkResult == CheckServerResult.MissingMasterTable
-                || checkResult == CheckServerResult.MissingDetailsTable
-                || checkResult == CheckServerResult.CompatibleVersion
-                || checkResult == CheckServerResult.IncompatibleVersion)
+            else if (checkResult == CheckServerResult.TableVersionNotFound
+                || checkResult == CheckServerResult.TableCaseIsNotFound
+                || checkResult == CheckServerResult.TableCaseTestResultIsNotFound
+                || checkResult == CheckServerResult.VersionIsCompatibleNoData
+                || checkResult == CheckServerResult.VersionIsNotCompatibleNoData)
             {
                 // A missing table or an empty database with an old version is rebuilt, since no
                 // data can be lost.
                 InitDatabase();
                 return InitServerResult.Success;
             }
-            else if (checkResult == CheckServerResult.CompatibleVersionWithData
-                || checkResult == CheckServerResult.IncompatibleVersionWithData)
+            else if (checkResult == CheckServerResult.VersionIsCompatibleWithData
+                || checkResult == CheckServerResult.VersionIsNotCompatibleWithData)
             {
                 // A mismatched version with existing data is not rebuilt. The caller gets TryForce
                 // and must call again with force to replace it.
-                return InitServerResult.TryForce;
+                return InitServerResult.NeedUpgradeWithData;
             }
 
             // Any other check result, such as DbIsBlank, ends in Failed without running scripts.

@@ -116,7 +116,7 @@ namespace Elledex.Convention.Models
             {
                 // For DISK a larger zone means susceptible, so S is written "S≥". Every other
                 // method, including MIC and a method left unset, uses "S≤".
-                if (this.Method == TestMethod.DISK)
+                if (this.Method == TestMethod.Disk)
                 {
                     if (!this.SValue.HasValue)
                     {
@@ -152,7 +152,7 @@ namespace Elledex.Convention.Models
             {
                 // The R bound mirrors S: DISK uses "R≤" and every other method "R≥". For example,
                 // DISK with S=21 and R=15 gives "S≥21 / R≤15".
-                if (this.Method == TestMethod.DISK)
+                if (this.Method == TestMethod.Disk)
                 {
                     if (!this.RValue.HasValue)
                     {

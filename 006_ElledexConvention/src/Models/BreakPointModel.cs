@@ -88,7 +88,7 @@ namespace Elledex.Convention.Models
             {
                 // DISK reverses the comparison signs. Any other TestType uses the MIC-style "S≤"
                 // and "R≥".
-                if (this.TestType == TestType.DISK)
+                if (this.TestType == TestType.Disk)
                 {
                     return this.SValue == null ? "-" : ("S≥" + this.SValue.ToString());
                 }
@@ -112,7 +112,7 @@ namespace Elledex.Convention.Models
         {
             get
             {
-                if (this.TestType == TestType.DISK)
+                if (this.TestType == TestType.Disk)
                 {
                     return this.RValue == null ? "-" : ("R≤" + this.RValue.ToString());
                 }

@@ -51,6 +51,14 @@ namespace Elledex.Convention.Models
     }
 
     /// <summary>
+    /// 药敏试验方法(1:KB, 2:MIC, 4:Etest)
+    /// </summary>
+    public enum ChinetIsolatDrugMethod
+    {
+        MethodKB = 1, MethodMIC = 2, MethodEtest = 4
+    }
+
+    /// <summary>
     /// 测试结果类型。
     /// </summary>
     [System.Flags]

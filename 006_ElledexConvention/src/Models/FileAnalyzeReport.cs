@@ -1,7 +1,5 @@
-using Elledex.Convention.Common;
 using Elledex.Convention.Models;
 using Elledex.Convention.Models.Log;
-using Elledex.Convention.Service;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

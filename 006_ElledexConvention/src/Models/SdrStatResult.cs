@@ -1,4 +1,3 @@
-using Elledex.Convention.Common;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using Elledex.Convention.Enums.Bridge;
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
 

@@ -7,7 +7,7 @@ namespace Elledex.Convention.Models
     /// <summary>
     /// Running counts of submitted records by day, month and year, plus usage of each test method.
     /// </summary>
-    public class WhoDataSummary
+    public partial class WhoDataSummary
     {
         /// <summary>
         /// 数据最早时间

@@ -1,4 +1,3 @@
-using Elledex.Convention.Common;
 
 namespace Elledex.Convention.Models
 {

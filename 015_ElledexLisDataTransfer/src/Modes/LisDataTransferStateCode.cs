@@ -47,6 +47,10 @@ namespace Elledex.LisDataTransfer.Modes
     /// <summary>
     /// 连接服务器失败
     /// </summary>
-    Failed = 10
+    Failed = 10,
+    /// <summary>
+    /// 数据库为空
+    /// </summary>
+    DbIsBlank = 11
   }
 }

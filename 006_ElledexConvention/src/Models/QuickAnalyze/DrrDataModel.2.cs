@@ -1,5 +1,4 @@
 using Elledex.Convention.Services;
-using Elledex.Convention.Services.QuickAnalyze;
 using System;
 using System.Collections.Generic;
 using System.Data;
