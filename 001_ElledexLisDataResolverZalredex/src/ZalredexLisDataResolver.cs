@@ -512,5 +512,12 @@ namespace Elledex.LisDataResolver.Zalredex
             return isMappedDrug;
         }
 
+
+        public override LisDataConvertResult ConvertRawLisDataToCamData(DataTable rawLisData, LisDataResolverConfig config)
+        {
+            // This resolver converts only to the raw surveillance table; the other target format
+            // is not supported.
+            throw new NotSupportedException();
+        }
     }
 }

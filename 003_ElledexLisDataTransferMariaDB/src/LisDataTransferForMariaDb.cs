@@ -40,7 +40,7 @@ namespace Elledex.LisDataTransfer.MariaDB
         /// <summary>
         /// 获取初始化数据库的 SQL 语句
         /// </summary>
-        protected override IList<(string sqlText, string desc)> GetInitDatabaseScripts()
+        protected override IList<(string sqlText, string description)> GetInitDatabaseScripts()
         {
             // T_CASE_TESTRESULT is dropped before T_CASE because its foreign key references
             // T_CASE, and dropping the parent first would fail.
@@ -177,7 +177,7 @@ namespace Elledex.LisDataTransfer.MariaDB
         /// <summary>
         /// 获取初始化演示数据的 SQL 语句
         /// </summary>
-        protected override IList<(string sqlText, string desc)> GetInitDemoDataScripts()
+        protected override IList<(string sqlText, string description)> GetInitDemoDataScripts()
         {
             // Only T_DEMO_ID_NUMS is dropped here. The demo case and result rows assume the
             // initialisation scripts have just emptied T_CASE and T_CASE_TESTRESULT. Otherwise the

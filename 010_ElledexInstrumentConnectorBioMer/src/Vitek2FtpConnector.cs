@@ -1,8 +1,8 @@
 using FluentFTP;
 using Elledex.InstrumentConnector.BioMerieux.Vitek2FTP.Models;
 using Elledex.InstrumentConnector.Models;
-using Mm.Plugins.Core;
-using Mm.Utils;
+using Elledex.Plugins.Core;
+using Elledex.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -562,9 +562,9 @@ namespace Elledex.InstrumentConnector.Mr {
 
             // The mapping dictionaries are reloaded on every run, so changes to the dictionary
             // file take effect without a restart.
-            _antiMapItems = _dictProvider.GetAntibioticMapDictionary(); // 药敏映射数据
-            _organismMapItems = _dictProvider.GetOrganismMapDictionary(); // 病原菌细菌映射数据
-            _specimenMapItems = _dictProvider.GetSpecimenMapDictionary(); // 标本映射数据
+            _antiMapItems = _dictProvider.GetAntibioticMapDictionary(true); // 药敏映射数据
+            _organismMapItems = _dictProvider.GetOrganismMapDictionary(true); // 病原菌细菌映射数据
+            _specimenMapItems = _dictProvider.GetSpecimenMapDictionary(true); // 标本映射数据
 
             InitStandardDictionaries(); //初始化标准字典库数据
 

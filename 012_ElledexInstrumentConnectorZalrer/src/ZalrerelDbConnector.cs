@@ -16,8 +16,8 @@ using System.Security.Cryptography;
 using System.Collections;
 using System.Threading;
 using System.Windows.Forms;
-using Mm.Utils;
-using Mm.Plugins.Core;
+using Elledex.Utils;
+using Elledex.Plugins.Core;
 
 namespace Elledex.InstrumentConnector.Zalrerel
 {
@@ -1038,9 +1038,9 @@ ORDER BY a.UpdateDate, r.UpdateDate, a.SendDate, a.SampleIndex",
             listLength = _sampleList.Count;
             if (listLength > 0)
             {
-                _dlAntiMapItems = _dlDictProvider.GetAntibioticMapDictionary();
-                _dlOrganismMapItems = _dlDictProvider.GetOrganismMapDictionary();
-                _dlSpecimenMapItems = _dlDictProvider.GetSpecimenMapDictionary();
+                _dlAntiMapItems = _dlDictProvider.GetAntibioticMapDictionary(false);
+                _dlOrganismMapItems = _dlDictProvider.GetOrganismMapDictionary(false);
+                _dlSpecimenMapItems = _dlDictProvider.GetSpecimenMapDictionary(false);
 
                 writeLogEvent("提示", $"发现 {listLength} 条样本数据需要解析，开始解析...", -1, -1, null);
 

@@ -54,7 +54,7 @@ public class LisDataTransferForPostgreSQL : BaseLisDataTransferForDatabase
     /// two seed inserts come last, so T_VERSION and T_SETTINGS hold exactly one row each after
     /// initialization.
     /// </summary>
-    protected override IList<(string SqlText, string Comment)> GetInitDatabaseScripts()
+    protected override IList<(string sqlText, string description)> GetInitDatabaseScripts()
     {
         return
         [
@@ -164,7 +164,7 @@ public class LisDataTransferForPostgreSQL : BaseLisDataTransferForDatabase
     /// result insert so that SERIAL assigns it. The case IDs and ID_NUM values must stay unique,
     /// because of the primary key and IX_CASE_ID_NUM.
     /// </summary>
-    protected override IList<(string SqlText, string Comment)> GetInitDemoDataScripts()
+    protected override IList<(string sqlText, string description)> GetInitDemoDataScripts()
     {
         return
         [

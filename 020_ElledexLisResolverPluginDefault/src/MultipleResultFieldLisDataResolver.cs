@@ -1,3 +1,4 @@
+using Elledex.Convention.Services;
 using Elledex.LisDataResolver;
 using Elledex.LisDataResolver.Models;
 using System;
@@ -11,7 +12,7 @@ namespace Elledex.LisResolverPlugin.Default
 {
     public class MultipleResultFieldLisDataResolver : ILisDataResolver
     {
-        public LisDataResolverInfo Register()
+        public LisDataResolverInfo GetRegisterInfo()
         {
             LisDataResolverInfo info = new LisDataResolverInfo();
             // This fixed Guid identifies the resolver. Changing it makes the host treat it as a
@@ -855,6 +856,13 @@ namespace Elledex.LisResolverPlugin.Default
         {
             // Conversion to this target is not supported and always throws.
             throw new NotSupportedException();
+        }
+
+        private IMainAppChannel _mainAppChannel;
+
+        public void SetMainAppChannel(IMainAppChannel mainAppChannel)
+        {
+            _mainAppChannel = mainAppChannel;
         }
     }
 }

@@ -1,3 +1,4 @@
+using Elledex.Convention.Services;
 using Elledex.LisDataResolver;
 using Elledex.LisDataResolver.Models;
 
@@ -17,7 +18,7 @@ namespace Elledex.LisResolverPlugin.Default
     /// </summary>
     public class SingleResultFieldLisDataResolver : ILisDataResolver
     {
-        public LisDataResolverInfo Register()
+        public LisDataResolverInfo GetRegisterInfo()
         {
             // The Id identifies this resolver and must stay fixed for existing configurations.
             // Delimiter "*" marks required fields in the Comment text.
@@ -818,6 +819,19 @@ namespace Elledex.LisResolverPlugin.Default
                     }
                 }
             }
+        }
+
+        private IMainAppChannel _mainAppChannel;
+
+        public void SetMainAppChannel(IMainAppChannel mainAppChannel)
+        {
+            _mainAppChannel = mainAppChannel;
+        }
+
+        public LisDataConvertResult ConvertRawLisDataToCamData(DataTable rawLisData, LisDataResolverConfig config)
+        {
+            // Conversion to this target is not supported and always throws.
+            throw new NotSupportedException();
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Elledex.Convention.Services;
 using Elledex.LisDataResolver;
 using Elledex.LisDataResolver.Models;
 
@@ -11,7 +12,7 @@ namespace Elledex.LisResolverPlugin.Zalleren
 {
     public class ZallerenLisDataResolver : ILisDataResolver
     {
-        public LisDataResolverInfo Register()
+        public LisDataResolverInfo GetRegisterInfo()
         {
             return new LisDataResolverInfo()
             {
@@ -892,6 +893,19 @@ namespace Elledex.LisResolverPlugin.Zalleren
                     }
                 }
             }
+        }
+
+        private IMainAppChannel _mainAppChannel;
+
+        public void SetMainAppChannel(IMainAppChannel mainAppChannel)
+        {
+            _mainAppChannel = mainAppChannel;
+        }
+
+        public LisDataConvertResult ConvertRawLisDataToCamData(DataTable rawLisData, LisDataResolverConfig config)
+        {
+            // Conversion to this target is not supported and always throws.
+            throw new NotSupportedException();
         }
     }
 }

@@ -420,9 +420,9 @@ namespace Elledex.InstrumentConnector {
                         // The test type prefix decides DataType: "ID" means identification and
                         // "AST" means susceptibility. Any other prefix leaves DataType as it was.
                         if (item.Value.StartsWith("ID")) {
-                            data.DataType = Elledex.InstrumentConnector.Models.DataType.IDENTIFICATION;
+                            data.DataType = Elledex.InstrumentConnector.Models.DataType.ID;
                         } else if (item.Value.StartsWith("AST")) {
-                            data.DataType = Elledex.InstrumentConnector.Models.DataType.ANTIBIOTIC;
+                            data.DataType = Elledex.InstrumentConnector.Models.DataType.AST;
                         }
                         break;
                     case Rs232DataFlags.CODE_ISOLATE_SYSTEM_CODE:

@@ -14,7 +14,7 @@ namespace Elledex.InstrumentConnector.Mr.Helpers
         /// </summary>
         /// <param name="pgsqlConn">PgSQL连接属性</param>
         /// <returns></returns>
-        public static DateTime GetCurrentTimeStamp(NpgsqlConnection pgsqlConn)
+        public static DateTime GetCurrentTimeStamp(this NpgsqlConnection pgsqlConn)
         {
             // Gives the server's clock rather than the local one, so that stored timestamps agree
             // across clients.
@@ -85,7 +85,7 @@ namespace Elledex.InstrumentConnector.Mr.Helpers
         /// Reads through a DataReader instead of an adapter, so no command builder is made. The
         /// connection must already be open.
         /// </summary>
-        public static DataTable FastGetData(NpgsqlCommand sqlCmd)
+        public static DataTable FastGetData(this NpgsqlCommand sqlCmd)
         {
             using (var sqlReader = sqlCmd.ExecuteReader())
             {

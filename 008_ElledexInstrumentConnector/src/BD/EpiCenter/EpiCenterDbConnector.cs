@@ -1,6 +1,6 @@
 using Elledex.InstrumentConnector.BD.EpiCenter.Models;
 using Elledex.InstrumentConnector.Models;
-using Mm.Plugins.Core;
+using Elledex.Plugins.Core;
 using Elledex.Sqlite;
 using Newtonsoft.Json;
 using System;

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using Elledex.InstrumentConnector.Helpers;
 using Elledex.InstrumentConnector.Models;
-using Elledex.Utils.Configuration;
-using Elledex.Utils.Serializers;
 using Newtonsoft.Json;
 
 namespace Elledex.InstrumentConnector.BioMerieux.MylaFTP

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Elledex.InstrumentConnector.Helpers;
 using Elledex.InstrumentConnector.Models;
 using Elledex.Utils;
 using Newtonsoft.Json;

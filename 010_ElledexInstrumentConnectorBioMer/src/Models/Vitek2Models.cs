@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Elledex.InstrumentConnector.Models;
 using Newtonsoft.Json;
 
-namespace Elledex.InstrumentConnector.BD.EpiCenter.Models
+namespace Elledex.InstrumentConnector.BioMerieux.Vitek2FTP.Models
 {
     /// <summary>
     /// Carries no members of its own; everything comes from DataItemV01.

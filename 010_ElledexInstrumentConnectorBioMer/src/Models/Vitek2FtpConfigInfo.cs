@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Elledex.InstrumentConnector.BD.EpiCenter.Models
+namespace Elledex.InstrumentConnector.BioMerieux.Vitek2FTP.Models
 {
     /// <summary>
     /// Plugin settings for the FTP source, stored as flat key/value pairs with server fields

@@ -1,4 +1,4 @@
-namespace Elledex.InstrumentConnector.BD.EpiCenter.Models
+namespace Elledex.InstrumentConnector.BioMerieux.Vitek2FTP.Models
 {
     /// <summary>
     /// FTP server settings for reading exported analyzer files. Timeout defaults to 30.
