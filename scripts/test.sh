@@ -1,0 +1,7 @@
+#!/usr/bin/env bash
+# 生成全部程序集并运行测试（先启动测试所需的本机服务器）。
+set -euo pipefail
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+bash scripts/servers.sh
+dotnet test Elledex.slnx
