@@ -216,7 +216,7 @@ namespace Elledex.LisDataResolver.Zalredex
                 throw new Exception("缺少“年龄”字段！");
             }
             var enableWard = rawLisData.Columns.Contains("WARD");
-            if (!enableAge)
+            if (!enableWard)
             {
                 throw new Exception("缺少“申请科室”字段！");
             }

@@ -550,7 +550,7 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
 
             IDictionary<string, string> drugMapper = null;
 
-            if (hasMicColumn && method == "MIC")
+            if (hasMicColumn && method.Equals("MIC", StringComparison.CurrentCultureIgnoreCase))
             {
                 // 初始 MIC 药敏试验值
                 value = listRow.Field<string>("MIC");
@@ -568,14 +568,14 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
                     drugMapper = config.MicDrugMap;
                 }
             }
-            else if (hasKbColumn && method == "K-B")
+            else if (hasKbColumn && (method.Equals("K-B", StringComparison.CurrentCultureIgnoreCase) || method.Equals("KB", StringComparison.CurrentCultureIgnoreCase) || method.Equals("DISK", StringComparison.CurrentCultureIgnoreCase)))
             {
                 // 初始 KB 药敏试验值
                 value = listRow.Field<string>("KB");
                 drugName += "_ND";
                 drugMapper = config.KbDrugMap;
             }
-            else if (hasEtestColumn && method == "ETEST")
+            else if (hasEtestColumn && (method.Equals("ETEST", StringComparison.CurrentCultureIgnoreCase) || method.Equals("E-TEST", StringComparison.CurrentCultureIgnoreCase)))
             {
                 // 初始 ETEST 药敏试验值
                 value = listRow.Field<string>("ETEST");
