@@ -4,4 +4,5 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 bash scripts/servers.sh
-dotnet test Elledex.slnx
+dotnet build Elledex.slnx
+dotnet test Elledex.slnx --no-build

@@ -686,7 +686,7 @@ namespace Elledex.LisResolverPlugin.Default
             else
             {
                 // This branch is reached when neither MIC nor KB holds a value for this row.
-                drugResult = listRow.Field<string>("ETEST");
+                drugResult = listRow.Table.Columns.Contains("ETEST") ? (listRow.Field<string>("ETEST") ?? "") : "";
                 if (drugResult.Contains("mm") || drugResult.Contains("MM"))
                 {
                     whonetColumnName += "_ND";
