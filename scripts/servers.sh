@@ -1,4 +1,24 @@
 #!/usr/bin/env bash
-# 启动作业所需的本机服务器（仅 127.0.0.1）。
+# 启动作业所需的本机服务器（仅 127.0.0.1），并建立设置文件所指的数据库和用户。
 set -euo pipefail
 cd "$(dirname "$0")/.."
+
+# MariaDB：LIS 数据交换库（003）
+if ! mysqladmin ping >/dev/null 2>&1; then
+    service mariadb start >/dev/null
+fi
+mysql <<'SQL'
+CREATE DATABASE IF NOT EXISTS lis_exchange;
+CREATE USER IF NOT EXISTS 'lis'@'127.0.0.1' IDENTIFIED BY 'lis';
+CREATE USER IF NOT EXISTS 'lis'@'localhost' IDENTIFIED BY 'lis';
+GRANT ALL ON lis_exchange.* TO 'lis'@'127.0.0.1';
+GRANT ALL ON lis_exchange.* TO 'lis'@'localhost';
+SQL
+
+# PostgreSQL：LIS 数据交换库（018）
+service postgresql start >/dev/null
+for i in $(seq 1 30); do pg_isready -h 127.0.0.1 -q && break; sleep 1; done
+su postgres -c "psql -qtc \"SELECT 1 FROM pg_roles WHERE rolname = 'lis'\"" | grep -q 1 \
+    || su postgres -c "psql -qc \"CREATE ROLE lis LOGIN PASSWORD 'lis'\""
+su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname = 'lis_exchange'\"" | grep -q 1 \
+    || su postgres -c "psql -qc \"CREATE DATABASE lis_exchange OWNER lis\""

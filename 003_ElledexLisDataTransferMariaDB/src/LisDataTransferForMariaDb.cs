@@ -415,10 +415,10 @@ namespace Elledex.LisDataTransfer.MariaDB
             }
             else
             {
-                // DATE_OF_VISIT and PATIENT_ID exist only in T_CASE, so they refer to B even
-                // without a prefix. LIMIT counts result rows, not cases. Example: with topX 10 and
-                // 17 results per case, the second case is cut off after 10 of its rows in total.
-                sqlText = $@"SELECT A.* FROM T_CASE_TESTRESULT AS A INNER JOIN T_CASE AS B ON A.CASE_ID = B.ID AND B.CAM_DATA_STATE = {(int)dataState} ORDER BY DATE_OF_VISIT, PATIENT_ID LIMIT 0,{topX}";
+                // LIMIT counts cases, as in GetRetrieveByDataStateSqlText, so every result of the
+                // first topX cases comes back. MariaDB takes no LIMIT in an IN subquery, so the
+                // cases are a derived table.
+                sqlText = $@"SELECT A.* FROM T_CASE_TESTRESULT AS A INNER JOIN (SELECT ID FROM T_CASE WHERE CAM_DATA_STATE = {(int)dataState} ORDER BY DATE_OF_VISIT, PATIENT_ID LIMIT 0,{topX}) AS B ON A.CASE_ID = B.ID";
             }
             return sqlText;
         }

@@ -688,7 +688,7 @@ namespace Elledex.LisDataTransfer
                 }
                 else
                 {
-                    info = $"未找到对应的细菌代码 {lisDataModel.OrganismNum}！";
+                    info = $"未找到对应的细菌代码 {lisDataModel.Organism}！";
                 }
                 mergeLisDataLogEvent(rowIndex, rowCount, "警告", $"流水号“{lisDataModel.IdNum}”{info}。");
             }

@@ -430,8 +430,8 @@ END;
             if (topX == 0)
                 return "SELECT * FROM T_CASE ORDER BY DATE_OF_VISIT, PATIENT_ID";
             // ROWNUM is used because the statement has to run on Oracle versions without FETCH
-            // FIRST.
-            return string.Format("SELECT * FROM T_CASE WHERE ROWNUM <= {0} ORDER BY DATE_OF_VISIT, PATIENT_ID", topX);
+            // FIRST. It is applied outside the ordered query, so the first topX cases are taken.
+            return string.Format("SELECT * FROM (SELECT * FROM T_CASE ORDER BY DATE_OF_VISIT, PATIENT_ID) WHERE ROWNUM <= {0}", topX);
         }
 
         /// <summary>
@@ -456,9 +456,9 @@ END;
             // topX of 0 means no row limit.
             if (topX == 0)
                 return string.Format(@"SELECT * FROM T_CASE WHERE CAM_DATA_STATE = {0} ORDER BY DATE_OF_VISIT, PATIENT_ID", (int)dataState);
-            // ROWNUM has to appear in the WHERE clause; Oracle 11g and earlier have no FETCH FIRST
-            // clause.
-            return string.Format(@"SELECT * FROM T_CASE WHERE ROWNUM <= {0} AND CAM_DATA_STATE = {1} ORDER BY DATE_OF_VISIT, PATIENT_ID", topX, (int)dataState);
+            // Oracle 11g and earlier have no FETCH FIRST clause, so ROWNUM limits the ordered
+            // query from outside.
+            return string.Format(@"SELECT * FROM (SELECT * FROM T_CASE WHERE CAM_DATA_STATE = {1} ORDER BY DATE_OF_VISIT, PATIENT_ID) WHERE ROWNUM <= {0}", topX, (int)dataState);
         }
 
         /// <summary>
@@ -471,8 +471,9 @@ END;
             // A topX of 0 returns every result row whose case has the given CAM_DATA_STATE.
             if (topX == 0)
                 return string.Format(@"SELECT * FROM T_CASE_TESTRESULT WHERE CASE_ID IN (SELECT ID FROM T_CASE WHERE CAM_DATA_STATE = {0})", (int)dataState);
-            // Here topX is compared to ROWNUM over T_CASE_TESTRESULT rows.
-            return string.Format(@"SELECT * FROM T_CASE_TESTRESULT WHERE ROWNUM <= {0} AND CASE_ID IN (SELECT ID FROM T_CASE WHERE CAM_DATA_STATE = {1})", topX, (int)dataState);
+            // topX limits the cases, as in GetRetrieveByDataStateSqlText, so each case comes back
+            // with all its results.
+            return string.Format(@"SELECT * FROM T_CASE_TESTRESULT WHERE CASE_ID IN (SELECT ID FROM (SELECT ID FROM T_CASE WHERE CAM_DATA_STATE = {1} ORDER BY DATE_OF_VISIT, PATIENT_ID) WHERE ROWNUM <= {0})", topX, (int)dataState);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace MainApp
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine("error: " + ex);
+                Console.Error.WriteLine("error: " + ex.Message);
                 return 1;
             }
         }
