@@ -22,3 +22,8 @@ su postgres -c "psql -qtc \"SELECT 1 FROM pg_roles WHERE rolname = 'lis'\"" | gr
     || su postgres -c "psql -qc \"CREATE ROLE lis LOGIN PASSWORD 'lis'\""
 su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname = 'lis_exchange'\"" | grep -q 1 \
     || su postgres -c "psql -qc \"CREATE DATABASE lis_exchange OWNER lis\""
+
+# PostgreSQL：迈瑞仪器数据库（011）
+su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname = 'mr'\"" | grep -q 1 \
+    || su postgres -c "psql -qc \"CREATE DATABASE mr OWNER lis\""
+PGPASSWORD=lis psql -q -h 127.0.0.1 -U lis -d mr -v ON_ERROR_STOP=1 -f stubs/InstrumentDatabases/mr.sql

@@ -89,7 +89,7 @@ namespace Elledex.InstrumentConnector.Mr {
         // SELECT MASTER DETAILS DATA BY MR_DATA_UID
         private const string _SQLITE_SQL_SELECT_DETAILS_BY_MR_DATA_UID =
             "SELECT * FROM T_DATA_DETAILS " +
-            "WHERE (" +
+            "WHERE DATA_ID IN (" +
             "SELECT ID FROM T_DATA " +
             "WHERE INSTRUMENT_DATA_UID = @dataUid" +
             ")";

@@ -589,7 +589,10 @@ namespace Elledex.InstrumentConnector.Mr {
                     // StartingTime is saved only after Commit. If saving or marking as read fails
                     // afterwards, the local data stays committed while the exception still makes
                     // Start report code 3.
-                    WriteLastUpdateTimeToConfig((DateTime)(tNextStartDate ?? _defaultStartDate));// 把进度写到配置文件
+                    // A deletion-only run reads no case, so the saved StartingTime is kept.
+                    if (resolvedResult.CaseCount > 0) {
+                        WriteLastUpdateTimeToConfig((DateTime)(tNextStartDate ?? _defaultStartDate));// 把进度写到配置文件
+                    }
 
                     // 读取结束写入
                     WriteCamsReadTime();
@@ -625,8 +628,8 @@ namespace Elledex.InstrumentConnector.Mr {
                 LimitStartDate = _defaultStartDate, // 先取默认起始日期，方便后续作比较
                 DeleteCount = 0,
             };
-            // With no cases, LimitStartDate stays _defaultStartDate. A deletion-only run therefore
-            // saves the default date as StartingTime.
+            // With no cases, LimitStartDate stays _defaultStartDate; ResolveData then does not
+            // save it, so a deletion-only run keeps the StartingTime it had.
             if (result.CaseCount == 0) {
                 writeLogEvent("提示", "未发现要解析的数据。");
                 return result;
@@ -817,7 +820,7 @@ namespace Elledex.InstrumentConnector.Mr {
             SQLiteCommand cmdDetailsData = new SQLiteCommand(_SQLITE_SQL_SELECT_DETAILS_BY_MR_DATA_UID, sqlConn, sqlTrans);
             cmdDetailsData.Parameters.AddWithValue("@dataUid", caseModel.Id);
             // The detail checks run over the table returned by this call.
-            DataTable detailsDataTable = SqliteHelper.FastGetData(cmdMasterData);
+            DataTable detailsDataTable = SqliteHelper.FastGetData(cmdDetailsData);
             if (detailsDataTable?.Rows.Count > 0) {
                 for (int i = 0; i < detailsDataTable.Rows.Count; i++) {
                     DataRow detailsRow = detailsDataTable.Rows[i];

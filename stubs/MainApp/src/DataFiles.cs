@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace MainApp
 {
     /// <summary>
-    /// Sys\Standard.cdb 与 UserData\LabData.cdb 不存在时由同名 .sql 文本生成
+    /// Sys\Standard.cdb、UserData\LabData.cdb 与插件的字典库（*.dict.cdb）不存在时由同名 .sql 文本生成
     /// </summary>
     public static class DataFiles
     {
@@ -17,6 +17,14 @@ namespace MainApp
         {
             Create(StandardFileName);
             Create(LabDataFileName);
+            var pluginsDir = Path.Combine(Application.StartupPath, "Plugins");
+            if (Directory.Exists(pluginsDir))
+            {
+                foreach (var sqlFile in Directory.EnumerateFiles(pluginsDir, "*.dict.sql", SearchOption.AllDirectories))
+                {
+                    Create(Path.ChangeExtension(sqlFile, ".cdb"));
+                }
+            }
         }
 
         private static void Create(string fileName)
