@@ -3,17 +3,22 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 
-# MariaDB：LIS 数据交换库（003）
+# MariaDB：LIS 数据交换库（003）与珠海迪尔仪器数据库（012）
 if ! mysqladmin ping >/dev/null 2>&1; then
     service mariadb start >/dev/null
 fi
 mysql <<'SQL'
 CREATE DATABASE IF NOT EXISTS lis_exchange;
+CREATE DATABASE IF NOT EXISTS zalrerel;
 CREATE USER IF NOT EXISTS 'lis'@'127.0.0.1' IDENTIFIED BY 'lis';
 CREATE USER IF NOT EXISTS 'lis'@'localhost' IDENTIFIED BY 'lis';
 GRANT ALL ON lis_exchange.* TO 'lis'@'127.0.0.1';
 GRANT ALL ON lis_exchange.* TO 'lis'@'localhost';
+GRANT ALL ON zalrerel.* TO 'lis'@'127.0.0.1';
+GRANT ALL ON zalrerel.* TO 'lis'@'localhost';
 SQL
+
+mysql zalrerel < stubs/InstrumentDatabases/zalrerel.sql
 
 # PostgreSQL：LIS 数据交换库（018）
 service postgresql start >/dev/null
@@ -26,4 +31,4 @@ su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname = 'lis_excha
 # PostgreSQL：迈瑞仪器数据库（011）
 su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname = 'mr'\"" | grep -q 1 \
     || su postgres -c "psql -qc \"CREATE DATABASE mr OWNER lis\""
-PGPASSWORD=lis psql -q -h 127.0.0.1 -U lis -d mr -v ON_ERROR_STOP=1 -f stubs/InstrumentDatabases/mr.sql
+PGPASSWORD=lis psql -q -o /dev/null -c "SET client_min_messages = warning" -h 127.0.0.1 -U lis -d mr -v ON_ERROR_STOP=1 -f stubs/InstrumentDatabases/mr.sql

@@ -279,7 +279,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
                     // 关闭连接
                     ifcConn.Close();
 
-                    _state = InstrumentConnectorState.DataException;
+                    _state = InstrumentConnectorState.Idle;
 
                     writeLogEvent("成功", "与珠海迪尔药敏系统主机的连接已成功断开。", -1, -1, null);
                     progressEvent(_state, 1, 1);
@@ -337,6 +337,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
         private void WriteSampleInfo(ZalrerelSampleModel result, DataRow row, bool ignoreMsResult, bool hasSpecCodeColumn, WriteLogEvent writeLogEvent)
         {
             result.SampleIndex = Convert.ToInt64(row["SampleIndex"]);
+            result.SampleResultIndex = Convert.ToInt64(row["ResultId"]);
             result.SpecNum = row.GetStringValueFromDataRow("SpecNum");
             result.BtBarCode = row.GetStringValueFromDataRow("BtBarCode");
             result.AstBarCode = row.GetStringValueFromDataRow("AstBarCode");
@@ -373,7 +374,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
             result.CarssReadDate = row.GetStringValueFromDataRow("CarssReadDate");
             result.StructVersion = row.GetStringValueFromDataRow("StructVersion");
             result.Prereport = row.GetStringValueFromDataRow("Prereport");
-            result.SampleRemark = row.GetStringValueFromDataRow("SampleRemark");
+            result.SampleRemark = row.GetStringValueFromDataRow("Remark");
             result.BtResult = row.GetStringValueFromDataRow("BtResult");
             result.IdResult = row.GetStringValueFromDataRow("IdResult");
             if (!ignoreMsResult)

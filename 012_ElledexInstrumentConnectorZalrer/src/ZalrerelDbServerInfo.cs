@@ -11,7 +11,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
         /// <summary>
         /// Used both as the initial value and as the fallback when the port is 0.
         /// </summary>
-        private const int DEFAULT_PORT = 5432;
+        private const int DEFAULT_PORT = 3306;
 
         public string ConnectionString { get; set; }
         public string Server { get; set; }
@@ -39,7 +39,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
         {
             MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder();
 
-            // Port 0 counts as unset and is replaced by the default, e.g. 0 becomes 5432 and 3306
+            // Port 0 counts as unset and is replaced by the default, e.g. 0 becomes 3306 and 3307
             // is kept.
             if (Port == 0 || Port == DEFAULT_PORT)
             {
