@@ -1,5 +1,4 @@
 using Elledex.Sqlite;
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -26,16 +25,7 @@ namespace Elledex.Tests
 
         private static void ExecuteSql(string transferId, string sqlText)
         {
-            var info = transferId == "MariaDB"
-                ? new ProcessStartInfo("mysql", $"-ulis -plis -h127.0.0.1 lis_exchange -e \"{sqlText}\"")
-                : new ProcessStartInfo("psql", $"-h 127.0.0.1 -U lis -d lis_exchange -v ON_ERROR_STOP=1 -c \"{sqlText}\"");
-            info.UseShellExecute = false;
-            info.EnvironmentVariables["PGPASSWORD"] = "lis";
-            using (var process = Process.Start(info))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
+            AppRunner.ExecuteSql(transferId, "lis_exchange", sqlText);
         }
 
         private static object LabDataScalar(string sqlText)
