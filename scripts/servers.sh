@@ -32,3 +32,11 @@ su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname = 'lis_excha
 su postgres -c "psql -qtc \"SELECT 1 FROM pg_database WHERE datname = 'mr'\"" | grep -q 1 \
     || su postgres -c "psql -qc \"CREATE DATABASE mr OWNER lis\""
 PGPASSWORD=lis psql -q -o /dev/null -c "SET client_min_messages = warning" -h 127.0.0.1 -U lis -d mr -v ON_ERROR_STOP=1 -f stubs/InstrumentDatabases/mr.sql
+
+# FTP：Myla（009）与 VITEK2（010）的结果文件，各用户一个目录
+FTP_ROOT=/tmp/elledex-ftp
+mkdir -p "$FTP_ROOT/myla" "$FTP_ROOT/vitek2"
+if ! (exec 3<>/dev/tcp/127.0.0.1/2121) 2>/dev/null; then
+    nohup /usr/bin/python3 scripts/ftpserver.py "$FTP_ROOT" >/tmp/elledex-ftp.log 2>&1 &
+    for i in $(seq 1 30); do (exec 3<>/dev/tcp/127.0.0.1/2121) 2>/dev/null && break; sleep 0.5; done
+fi

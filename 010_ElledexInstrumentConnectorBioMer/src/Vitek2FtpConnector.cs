@@ -1076,11 +1076,12 @@ namespace Elledex.InstrumentConnector.BioMerieux.Vitek2FTP
             {
                 row = dataTable.NewRow();
                 dataTable.Rows.Add(row);
+                // An existing file row keeps its ID, which T_DATA.FILE_ID refers to.
+                row["ID"] = Guid.NewGuid().ToString("N").ToLower();
             }
             
             var dataFileInfo = dataItem.DataFileInfo;
 
-            row["ID"] = Guid.NewGuid().ToString("N").ToLower();
             //上传方式：FTP/COM
             if (dataItem.Data is Vitek2FtpDataModel dataDataModel)
             {

@@ -279,7 +279,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
                     // 关闭连接
                     ifcConn.Close();
 
-                    _state = InstrumentConnectorState.Idle;
+                    _state = InstrumentConnectorState.Disconnected;
 
                     writeLogEvent("成功", "与珠海迪尔药敏系统主机的连接已成功断开。", -1, -1, null);
                     progressEvent(_state, 1, 1);

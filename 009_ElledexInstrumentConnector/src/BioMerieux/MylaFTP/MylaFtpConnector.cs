@@ -326,7 +326,7 @@ namespace Elledex.InstrumentConnector.BioMerieux.MylaFTP
                     }
 
                     client.Disconnect();
-                    _state = InstrumentConnectorState.Error;
+                    _state = InstrumentConnectorState.Disconnected;
                     writeLogEvent("提示", "与 Myla 主机的连接已成功断开。", -1, -1, default);
                     progressEvent(_state, 1, 1);
                 }
@@ -1176,13 +1176,14 @@ namespace Elledex.InstrumentConnector.BioMerieux.MylaFTP
             {
                 row = dataTable.NewRow();
                 dataTable.Rows.Add(row);
+                // An existing file row keeps its ID, which T_DATA.FILE_ID refers to.
+                row["ID"] = Guid.NewGuid().ToString("N").ToLower();
             }
 
             // ---> 包装对象
             DataFileInfoModel fileInfo = dataItem.DataFileInfo;
 
             // ---> 给属性赋值
-            row["ID"] = Guid.NewGuid().ToString("N").ToLower();
             if (dataItem.Data is MylaFtpDataModel)
             {
                 var ftpDataModel = dataItem.Data as MylaFtpDataModel;
