@@ -11,19 +11,9 @@ namespace Elledex.Tests
     {
         private const string MrCase = "11111111-1111-1111-1111-111111111111";
 
-        private static string LabDataFile => Path.Combine(AppRunner.AppDir, "UserData", "LabData.cdb");
-
-        private static object LabDataScalar(string sqlText)
-        {
-            using (var connection = SqliteHelper.Open(LabDataFile))
-            {
-                return SqliteHelper.GetData(sqlText, connection).Rows[0][0];
-            }
-        }
-
         private static void ExecuteLabDataSql(string sqlText)
         {
-            using (var connection = SqliteHelper.Open(LabDataFile))
+            using (var connection = SqliteHelper.Open(AppRunner.LabDataFile))
             {
                 SqliteHelper.ExecuteSql(sqlText, connection);
             }
@@ -42,7 +32,7 @@ namespace Elledex.Tests
         /// </summary>
         private static void ImportMrCase()
         {
-            File.Delete(LabDataFile);
+            File.Delete(AppRunner.LabDataFile);
             AppRunner.Run("connector", "Mr", "settings", "StartingTime=");
             AppRunner.ExecuteSql("PostgreSQL", "mr", "DELETE FROM \"T_CASE_TESTRESULT\"; DELETE FROM \"T_CASE\"; "
                 + "INSERT INTO \"T_CASE\" (\"ID\", \"ID_NUM\", \"PATIENT_ID\", \"NAME\", \"SEX\", \"AGE\", \"WARD_CODE\", \"WARD_NAME\", \"SPECIMEN_NUM\", \"SPECIMEN_TYPE\", \"SPECIMEN_NAME\", "
@@ -58,8 +48,8 @@ namespace Elledex.Tests
         {
             ImportMrCase();
 
-            Assert.Equal("MR001|P001|S001|ur|eco|MR|1", LabDataScalar("SELECT ID_NUM || '|' || PATIENT_ID || '|' || SPECIMEN_NUM || '|' || SPECIMEN_CODE || '|' || ORGANISM_CODE || '|' || INSTRUMENT_MODE || '|' || FROM_INSTRUMENT FROM T_DATA"));
-            Assert.Equal("AMK_NM 2 S,CIP_ND5 25 S", LabDataScalar("SELECT GROUP_CONCAT(STD_FIELD_CODE || ' ' || TEST_VALUE || ' ' || TEST_RESULT) FROM (SELECT * FROM T_DATA_DETAILS ORDER BY STD_FIELD_CODE)"));
+            Assert.Equal("MR001|P001|S001|ur|eco|MR|1", AppRunner.LabDataScalar("SELECT ID_NUM || '|' || PATIENT_ID || '|' || SPECIMEN_NUM || '|' || SPECIMEN_CODE || '|' || ORGANISM_CODE || '|' || INSTRUMENT_MODE || '|' || FROM_INSTRUMENT FROM T_DATA"));
+            Assert.Equal("AMK_NM 2 S,CIP_ND5 25 S", AppRunner.LabDataScalar("SELECT GROUP_CONCAT(STD_FIELD_CODE || ' ' || TEST_VALUE || ' ' || TEST_RESULT) FROM (SELECT * FROM T_DATA_DETAILS ORDER BY STD_FIELD_CODE)"));
             Assert.Contains("StartingTime: 2025-01-02 10:00:00", AppRunner.Run("connector", "Mr", "settings").output);
             // 已读标记：第二次运行不再读取该菌株
             Assert.Contains("未发现任何需要处理的的病原菌数据", AppRunner.Run("connector", "Mr", "start").output);
@@ -74,8 +64,8 @@ namespace Elledex.Tests
             var (_, output) = Start("Mr");
 
             Assert.Contains("成功删除 1 条菌株数据。", output);
-            Assert.Equal(0L, LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
-            Assert.Equal(0L, LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
+            Assert.Equal(0L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
+            Assert.Equal(0L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
             Assert.Contains("StartingTime: 2025-01-02 10:00:00", AppRunner.Run("connector", "Mr", "settings").output);
         }
 
@@ -89,19 +79,19 @@ namespace Elledex.Tests
 
             var reimport = Start("Mr");
             Assert.Contains("成功合并", reimport.output);
-            Assert.Equal(3L, LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
+            Assert.Equal(3L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
 
             AppRunner.ExecuteSql("PostgreSQL", "mr", $"UPDATE \"T_CASE\" SET \"MR_DATA_STATE\" = 'DELETE', \"MR_UPDATE_TIME\" = now() WHERE \"ID\" = '{MrCase}'");
             var delete = Start("Mr");
             Assert.Contains("该菌株有药敏数据来源于其他药敏仪器，不允许删除。", delete.output);
-            Assert.Equal(1L, LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
-            Assert.Equal(1L, LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS WHERE FROM_MANUAL = 1"));
+            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
+            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS WHERE FROM_MANUAL = 1"));
         }
 
         [Fact]
         public void ZalrerelWritesIsolatesOnceAndMarksTheSamplesRead()
         {
-            File.Delete(LabDataFile);
+            File.Delete(AppRunner.LabDataFile);
             AppRunner.Run("connector", "Zalrerel", "settings", "StartingTime=");
             AppRunner.ExecuteSql("MariaDB", "zalrerel", "DELETE FROM lis_result; DELETE FROM lis_application; "
                 + "INSERT INTO lis_application (SampleIndex, SPEC_NUM, PATIENT_ID, FULL_NAME, AGE, SEX, WARD, Specimen, SendDate, SPEC_DATE, Updated, UpdateDate) "
@@ -113,13 +103,13 @@ namespace Elledex.Tests
             var (_, output) = Start("Zalrerel");
 
             Assert.Contains("  S100-1\tP100\tS100\tur\teco\tDL\n    AMK_NM\t2\tS\n    CIP_NM\t0.25\tS", output);
-            Assert.Equal("1001-7-S100-1", LabDataScalar("SELECT INSTRUMENT_DATA_UID FROM T_DATA"));
+            Assert.Equal("1001-7-S100-1", AppRunner.LabDataScalar("SELECT INSTRUMENT_DATA_UID FROM T_DATA"));
             Assert.Contains("state: Transmitting", output);
 
             AppRunner.ExecuteSql("MariaDB", "zalrerel", "UPDATE lis_result SET UpdateDate = NOW() WHERE SampleIndex = 1001 AND CARSS_ReadDate IS NOT NULL");
             Start("Zalrerel");
-            Assert.Equal(1L, LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
-            Assert.Equal(2L, LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
+            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
+            Assert.Equal(2L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
         }
 
         [Theory]

@@ -1,4 +1,3 @@
-using Elledex.Sqlite;
 using System;
 using System.IO;
 using Xunit;
@@ -13,26 +12,16 @@ namespace Elledex.Tests
         private const string Myla = "BioMerieux.MylaFTP";
         private const string Vitek2 = "BioMerieux.Vitek2FTP";
 
-        private static string LabDataFile => Path.Combine(AppRunner.AppDir, "UserData", "LabData.cdb");
-
         private static string RawDataDir(string code) => Path.Combine(AppRunner.AppDir, "Plugins", "InstrumentConnector", code, "RawData");
 
         private static string CompletedDir(string code, string kind) => Path.Combine(RawDataDir(code), "Completed", kind, DateTime.Today.ToString("yyyy-MM-dd"));
-
-        private static object LabDataScalar(string sqlText)
-        {
-            using (var connection = SqliteHelper.Open(LabDataFile))
-            {
-                return SqliteHelper.GetData(sqlText, connection).Rows[0][0];
-            }
-        }
 
         /// <summary>
         /// 清空 LabData、连接器的本地数据目录与 FTP 目录，再把文件放到 FTP 上
         /// </summary>
         private static void PutOnFtp(string code, string fileName, string text)
         {
-            File.Delete(LabDataFile);
+            File.Delete(AppRunner.LabDataFile);
             if (Directory.Exists(RawDataDir(code)))
             {
                 Directory.Delete(RawDataDir(code), true);
@@ -66,7 +55,7 @@ namespace Elledex.Tests
 
             Assert.Contains($"成功插入，类型：FTP，文件名：{fileName}。", output);
             Assert.Contains("T_DATA: 1\n" + rows, output);
-            Assert.Equal(1L, LabDataScalar("SELECT COUNT(*) FROM T_INSTRUMENT_DATAFILE"));
+            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_INSTRUMENT_DATAFILE"));
             Assert.True(File.Exists(Path.Combine(CompletedDir(code, "Ftp"), fileName)));
             Assert.Empty(Directory.GetFiles(Path.Combine(RawDataDir(code), "Temp")));
         }
@@ -82,9 +71,9 @@ namespace Elledex.Tests
             var output = Start(code);
 
             Assert.Contains($"成功合并，类型：FTP，文件名：{fileName}。", output);
-            Assert.Equal(1L, LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
-            Assert.Equal(2L, LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
-            Assert.Equal(1L, LabDataScalar("SELECT COUNT(*) FROM T_DATA AS D INNER JOIN T_INSTRUMENT_DATAFILE AS F ON D.FILE_ID = F.ID"));
+            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
+            Assert.Equal(2L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
+            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA AS D INNER JOIN T_INSTRUMENT_DATAFILE AS F ON D.FILE_ID = F.ID"));
         }
 
         [Fact]

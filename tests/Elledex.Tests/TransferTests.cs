@@ -1,4 +1,3 @@
-using Elledex.Sqlite;
 using System.IO;
 using Xunit;
 
@@ -11,8 +10,6 @@ namespace Elledex.Tests
     {
         private const string FirstCase = "1C95A37A-56BA-46BA-AEDE-46567433B5BE";
 
-        private static string LabDataFile => Path.Combine(AppRunner.AppDir, "UserData", "LabData.cdb");
-
         /// <summary>
         /// 重建交换库并写入演示数据（5 个病例），清空 LabData
         /// </summary>
@@ -20,20 +17,12 @@ namespace Elledex.Tests
         {
             Assert.Contains("init: Success", AppRunner.Run("transfer", transferId, "init", "force").output);
             Assert.Contains("demo data: True", AppRunner.Run("transfer", transferId, "demo", "add").output);
-            File.Delete(LabDataFile);
+            File.Delete(AppRunner.LabDataFile);
         }
 
         private static void ExecuteSql(string transferId, string sqlText)
         {
             AppRunner.ExecuteSql(transferId, "lis_exchange", sqlText);
-        }
-
-        private static object LabDataScalar(string sqlText)
-        {
-            using (var connection = SqliteHelper.Open(LabDataFile))
-            {
-                return SqliteHelper.GetData(sqlText, connection).Rows[0][0];
-            }
         }
 
         [Theory]
@@ -93,10 +82,10 @@ namespace Elledex.Tests
             Assert.Contains("成功: 流水号 S20210331A000011-1 数据处理成功。", output);
             Assert.Contains("merged: 2", output);
             Assert.Contains("state written: 2", output);
-            Assert.Equal(2L, LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
-            Assert.Equal(29L, LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
-            Assert.Equal("bl|eco|大肠埃希菌|adu", LabDataScalar("SELECT SPECIMEN_CODE || '|' || ORGANISM_CODE || '|' || ORGANISM_LOCALNAME || '|' || PATIENT_AGE_TYPE FROM T_DATA WHERE ID_NUM = 'S20210331A000011-1'"));
-            Assert.Equal("15|R", LabDataScalar("SELECT TEST_VALUE || '|' || TEST_RESULT FROM T_DATA_DETAILS WHERE ID_NUM = 'S20210331A000011-1' AND STD_FIELD_CODE = 'AMK_ND30'"));
+            Assert.Equal(2L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
+            Assert.Equal(29L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
+            Assert.Equal("bl|eco|大肠埃希菌|adu", AppRunner.LabDataScalar("SELECT SPECIMEN_CODE || '|' || ORGANISM_CODE || '|' || ORGANISM_LOCALNAME || '|' || PATIENT_AGE_TYPE FROM T_DATA WHERE ID_NUM = 'S20210331A000011-1'"));
+            Assert.Equal("15|R", AppRunner.LabDataScalar("SELECT TEST_VALUE || '|' || TEST_RESULT FROM T_DATA_DETAILS WHERE ID_NUM = 'S20210331A000011-1' AND STD_FIELD_CODE = 'AMK_ND30'"));
             Assert.Contains("count: 2", AppRunner.Run("transfer", transferId, "count", "Processed").output);
         }
 
@@ -116,8 +105,8 @@ namespace Elledex.Tests
             var (exitCode, output) = AppRunner.Run("transfer", transferId, "remove");
             Assert.True(exitCode == 0, output);
             Assert.Contains("removed: 1", output);
-            Assert.Equal(4L, LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
-            Assert.Equal(0L, LabDataScalar("SELECT COUNT(*) FROM T_DATA WHERE ID_NUM = 'S20210331A000011-1'"));
+            Assert.Equal(4L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
+            Assert.Equal(0L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA WHERE ID_NUM = 'S20210331A000011-1'"));
             Assert.Contains("count: 0", AppRunner.Run("transfer", transferId, "count", "NotProcessed").output);
         }
 
