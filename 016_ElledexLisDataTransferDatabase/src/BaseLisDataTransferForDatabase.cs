@@ -1024,7 +1024,7 @@ namespace Elledex.LisDataTransfer.Database
             else if (checkResult == CheckServerResult.VersionIsCompatibleWithData
                 || checkResult == CheckServerResult.VersionIsNotCompatibleWithData)
             {
-                // A mismatched version with existing data is not rebuilt. The caller gets TryForce
+                // A mismatched version with existing data is not rebuilt. The caller gets NeedUpgradeWithData
                 // and must call again with force to replace it.
                 return InitServerResult.NeedUpgradeWithData;
             }
