@@ -127,14 +127,8 @@ namespace MainApp
         private static int Merge(ILisDataTransfer transfer, int topX)
         {
             var cases = transfer.RetrieveByDataState(MmDataState.NotProcessed, topX);
-            var merged = transfer.MergeLisDataToUserDb(cases, (rowIndex, rowCount, logType, message) => Console.WriteLine($"[{rowIndex}/{rowCount}] {logType}: {message}"),
-                ServiceProvider.GetService<IDatabaseConnections>());
-            Console.WriteLine("merged: " + merged);
-            var keys = cases.Where(c => !IsDeleted(c)).Select(c => c.Id).ToArray();
-            if (keys.Length > 0)
-            {
-                Console.WriteLine("state written: " + transfer.WriteDataState(MmDataState.Processed, null, keys));
-            }
+            Console.WriteLine("merged: " + transfer.MergeLisDataToUserDb(cases, PrintLog, ServiceProvider.GetService<IDatabaseConnections>()));
+            MarkProcessed(transfer, cases.Where(c => !IsDeleted(c)));
             return 0;
         }
 
@@ -144,15 +138,23 @@ namespace MainApp
         private static int Remove(ILisDataTransfer transfer)
         {
             var cases = transfer.RetrieveByDataState(MmDataState.NotProcessed, 0);
-            var removed = transfer.RemoveLisDataFromUserDb(cases, (rowIndex, rowCount, logType, message) => Console.WriteLine($"[{rowIndex}/{rowCount}] {logType}: {message}"),
-                ServiceProvider.GetService<IDatabaseConnections>());
-            Console.WriteLine("removed: " + removed);
-            var keys = cases.Where(IsDeleted).Select(c => c.Id).ToArray();
+            Console.WriteLine("removed: " + transfer.RemoveLisDataFromUserDb(cases, PrintLog, ServiceProvider.GetService<IDatabaseConnections>()));
+            MarkProcessed(transfer, cases.Where(IsDeleted));
+            return 0;
+        }
+
+        private static void PrintLog(int rowIndex, int rowCount, string logType, string message)
+        {
+            Console.WriteLine($"[{rowIndex}/{rowCount}] {logType}: {message}");
+        }
+
+        private static void MarkProcessed(ILisDataTransfer transfer, IEnumerable<LisDataModel> cases)
+        {
+            var keys = cases.Select(c => c.Id).ToArray();
             if (keys.Length > 0)
             {
                 Console.WriteLine("state written: " + transfer.WriteDataState(MmDataState.Processed, null, keys));
             }
-            return 0;
         }
 
         private static void Print(IList<LisDataModel> cases)
