@@ -6,6 +6,7 @@ using Elledex.Sqlite;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.Linq;
 
 namespace MainApp
@@ -96,7 +97,9 @@ namespace MainApp
                 foreach (DataRow row in data.Rows)
                 {
                     Console.WriteLine("  " + string.Join("\t", row.ItemArray.Skip(1)));
-                    var details = SqliteHelper.GetData($"SELECT STD_FIELD_CODE, TEST_VALUE, TEST_RESULT FROM T_DATA_DETAILS WHERE DATA_ID = '{row["ID"]}' ORDER BY DISPLAY_ORDER1, ID", connection);
+                    var command = new SQLiteCommand("SELECT STD_FIELD_CODE, TEST_VALUE, TEST_RESULT FROM T_DATA_DETAILS WHERE DATA_ID = @dataId ORDER BY DISPLAY_ORDER1, ID", connection);
+                    command.Parameters.AddWithValue("@dataId", row["ID"]);
+                    var details = SqliteHelper.FastGetData(command);
                     foreach (DataRow detail in details.Rows)
                     {
                         Console.WriteLine("    " + string.Join("\t", detail.ItemArray));
