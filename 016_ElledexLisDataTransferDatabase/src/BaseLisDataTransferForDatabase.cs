@@ -1047,6 +1047,10 @@ namespace Elledex.LisDataTransfer.Database
         /// </summary>
         public override void InitDemoData(bool clearData)
         {
+            if (clearData && HasDemoData())
+            {
+                ClearDemoData();
+            }
             var sqlScripts = GetInitDemoDataScripts();
             // The demo data scripts run in one transaction on a freshly opened connection, the
             // same as the schema scripts.

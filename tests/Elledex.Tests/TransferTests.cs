@@ -49,6 +49,9 @@ namespace Elledex.Tests
             Reset(transferId);
             Assert.Contains("count: 5", AppRunner.Run("transfer", transferId, "count").output);
 
+            Assert.Contains("demo data: True", AppRunner.Run("transfer", transferId, "demo", "add", "clear").output);
+            Assert.Contains("count: 5", AppRunner.Run("transfer", transferId, "count").output);
+
             Assert.Contains("demo data: False", AppRunner.Run("transfer", transferId, "demo", "clear").output);
             Assert.Contains("count: 0", AppRunner.Run("transfer", transferId, "count").output);
         }

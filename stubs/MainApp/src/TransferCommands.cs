@@ -150,10 +150,11 @@ namespace MainApp
 
         private static void MarkProcessed(ILisDataTransfer transfer, IEnumerable<LisDataModel> cases)
         {
+            // WriteDataState 一次最多写 50 个主键，分批写入
             var keys = cases.Select(c => c.Id).ToArray();
-            if (keys.Length > 0)
+            for (int start = 0; start < keys.Length; start += 50)
             {
-                Console.WriteLine("state written: " + transfer.WriteDataState(MmDataState.Processed, null, keys));
+                Console.WriteLine("state written: " + transfer.WriteDataState(MmDataState.Processed, null, keys.Skip(start).Take(50).ToArray()));
             }
         }
 
@@ -172,8 +173,9 @@ namespace MainApp
 
         private static void Print(string name, IList<WardMappingModel> wards)
         {
-            Console.WriteLine($"{name}: {wards.Count}");
-            foreach (var ward in wards)
+            // 没有对照记录时取回的是 null
+            Console.WriteLine($"{name}: {wards?.Count ?? 0}");
+            foreach (var ward in wards ?? new List<WardMappingModel>())
             {
                 Console.WriteLine($"  {ward.WardCode}\t{ward.WardName}\t{ward.CarssCode}\t{ward.CfdssCode}\t{ward.WardType}");
             }
