@@ -371,6 +371,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
             result.CollectPosition = row.GetStringValueFromDataRow("CollectPosition");
             result.Updated = row.GetInt32ValueFromDataRow("Updated").GetValueOrDefault(0);
             result.UpdateDate = row.GetStringValueFromDataRow("UpdateDate");
+            result.SampleDataUpdateDate = row.GetStringValueFromDataRow("SampleDataUpdateDate");
             result.CarssReadDate = row.GetStringValueFromDataRow("CarssReadDate");
             result.StructVersion = row.GetStringValueFromDataRow("StructVersion");
             result.Prereport = row.GetStringValueFromDataRow("Prereport");
@@ -825,7 +826,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
         {
             var sqlCmd = new MySqlCommand
             {
-                CommandText = @"SELECT COUNT(*) AS Total FROM lis_application AS a INNER JOIN lis_result AS r ON a.SampleIndex = r.SampleIndex AND (a.UpdateDate > @lastReadTime OR r.UpdateDate > @lastReadTime)",
+                CommandText = @"SELECT COUNT(*) AS Total FROM lis_application AS a INNER JOIN lis_result AS r ON a.SampleIndex = r.SampleIndex AND (a.SendDate > @lastReadTime OR a.UpdateDate > @lastReadTime OR r.UpdateDate > @lastReadTime)",
                 Connection = sqlConn,
             };
             // A null time falls back to 2022-10-01, held in _defaultStartDate.
@@ -1077,8 +1078,9 @@ ORDER BY a.UpdateDate, r.UpdateDate, a.SendDate, a.SampleIndex",
                         {
                             var now = Environment.TickCount;
                             var sampleItem = _sampleList[i];
-                            // The read watermark is the latest SendDate or UpdateDate across all
-                            // fetched samples. Values that fail to parse are skipped. For example,
+                            // The read watermark is the latest SendDate, UpdateDate or result
+                            // UpdateDate across all fetched samples, the three columns the fetch
+                            // compares. Values that fail to parse are skipped. For example,
                             // sample A has SendDate 2024-03-01 08:00 and UpdateDate 2024-03-02
                             // 10:00, and sample B has UpdateDate 2024-03-01 12:00. The watermark
                             // becomes 2024-03-02 10:00. If no date parses, it stays at the
@@ -1090,6 +1092,10 @@ ORDER BY a.UpdateDate, r.UpdateDate, a.SendDate, a.SampleIndex",
                             if (DateTime.TryParse(sampleItem.UpdateDate, out DateTime d2) && (d2 > lastUpdateTime))
                             {
                                 lastUpdateTime = d2;
+                            }
+                            if (DateTime.TryParse(sampleItem.SampleDataUpdateDate, out DateTime d3) && (d3 > lastUpdateTime))
+                            {
+                                lastUpdateTime = d3;
                             }
 
                             foreach (var isolateItem in sampleItem.Isolates)

@@ -112,6 +112,27 @@ namespace Elledex.Tests
             Assert.Equal(2L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
         }
 
+        [Fact]
+        public void ZalrerelReadsUpToTheResultTimeAndFetchesASampleWithOnlyASendDate()
+        {
+            File.Delete(AppRunner.LabDataFile);
+            AppRunner.Run("connector", "Zalrerel", "settings", "StartingTime=");
+            AppRunner.ExecuteSql("MariaDB", "zalrerel", "DELETE FROM lis_result; DELETE FROM lis_application; "
+                + "INSERT INTO lis_application (SampleIndex, SPEC_NUM, PATIENT_ID, SendDate, UpdateDate) VALUES (1001, 'S100', 'P100', '2025-02-01 09:00', '2025-02-01 10:00'); "
+                + "INSERT INTO lis_result (ID, SampleIndex, IdResult, AstDrugResult, UpdateDate) "
+                + "VALUES (7, 1001, 'BT1,1,CARD1,大肠埃希菌,ECO,G-,纯,10^5|', '2,CARD2,AST-GN,ECO,AK,2,A,S,16&32&64,1|', '2025-02-05 11:30')");
+            Start("Zalrerel");
+            Assert.Contains("StartingTime: 2025-02-05 11:30:00", AppRunner.Run("connector", "Zalrerel", "settings").output);
+
+            Assert.Contains("未发现任何需要抓取的数据", Start("Zalrerel").output);
+            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_INSTRUMENT_DATAFILE"));
+
+            AppRunner.ExecuteSql("MariaDB", "zalrerel", "INSERT INTO lis_application (SampleIndex, SPEC_NUM, PATIENT_ID, SendDate) VALUES (1002, 'S200', 'P200', '2025-02-06 09:00'); "
+                + "INSERT INTO lis_result (ID, SampleIndex, IdResult, AstDrugResult) VALUES (8, 1002, 'BT2,1,CARD1,大肠埃希菌,ECO,G-,纯,10^5|', '2,CARD3,AST-GN,ECO,AK,4,A,S,16&32&64,1|')");
+            Start("Zalrerel");
+            Assert.Equal("S100-1,S200-1", AppRunner.LabDataScalar("SELECT GROUP_CONCAT(ID_NUM) FROM (SELECT ID_NUM FROM T_DATA ORDER BY ID_NUM)"));
+        }
+
         [Theory]
         [InlineData("Mr", "DbServer.Database")]
         [InlineData("Zalrerel", "DbServer.Database")]

@@ -43,6 +43,7 @@ namespace Elledex.InstrumentConnector.Zalrerel.Models
         public string CollectPosition { get; set; }
         public int Updated { get; set; }
         public string UpdateDate { get; set; }
+        public string SampleDataUpdateDate { get; set; }
         public string CarssReadDate { get; set; }
         public string StructVersion { get; set; }
         public string Prereport { get; set; }

@@ -738,12 +738,12 @@ ORDER BY [IsolateCd], Result.AntibioticCd";
 
             string dataId = masterDataTable.Rows[0]["ID"].ToString();
 
-            // On a merge only the MIC details are deleted; DETECT rows from earlier imports stay,
-            // so the special results are added to them again on each merge.
+            // On a merge the MIC and DETECT details are deleted, because this import writes both
+            // again from the test and special test results.
             if (isDuplicated)
             {
                 // 如果数据库中已经存在数据，则删除与原数据相关的明细信息
-                var sqlCmd = new SQLiteCommand("DELETE FROM T_DATA_DETAILS WHERE DATA_ID = @dataId AND METHOD = 'MIC'", sqlConn, sqlTrans);
+                var sqlCmd = new SQLiteCommand("DELETE FROM T_DATA_DETAILS WHERE DATA_ID = @dataId AND METHOD IN ('MIC', 'DETECT')", sqlConn, sqlTrans);
                 sqlCmd.Parameters.Add("@dataId", DbType.String).Value = dataId;
                 sqlCmd.ExecuteNonQuery();
             }
