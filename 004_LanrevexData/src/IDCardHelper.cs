@@ -67,8 +67,6 @@ namespace Lanrevex.Data
         /// <param name="idCard18">解析成功的18位身份证号</param>
         public static void GetDoubleIDCard(string aIdCard, out string idCard15, out string idCard18)
         {
-            // The length check trims, but the conversions below use the untrimmed string, so
-            // padded input passes and then gives wrong results.
             if (!VerifyIdCardLength(aIdCard))
                 throw new Exception(string.Format("要进行转换的身份证号码 {0} 不合法，要法度长度只能为 15 或 18 位，并且不能有空格。", aIdCard));
 
@@ -197,7 +195,7 @@ namespace Lanrevex.Data
             if (aIdCard == null)
                 return false;
 
-            int len = aIdCard.Trim().Length;
+            int len = aIdCard.Length;
             return len == 15 || len == 18;
         }
 

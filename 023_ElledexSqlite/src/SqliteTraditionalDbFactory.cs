@@ -54,7 +54,8 @@ namespace Elledex.Sqlite
 
         protected override DbParameter NewDbParameter( string aParamName, SqlDbType aParamType )
         {
-            return new SQLiteParameter( aParamName, (object)aParamType );
+            // SqlParameter 给出与 SqlDbType 对应的 DbType
+            return new SQLiteParameter( aParamName, new System.Data.SqlClient.SqlParameter { SqlDbType = aParamType }.DbType );
         }
 		
 		/// <summary>

@@ -82,6 +82,10 @@ namespace Elledex.Tests
             Assert.Equal(1, IdCardHelper.VerifyIdCard("11010519491231002X", false, birthDate));
             Assert.Equal(-1, IdCardHelper.VerifyIdCard("1101051949", false, birthDate));
             Assert.Equal(-4, IdCardHelper.VerifyIdCard("11010519491231002X", true, birthDate));
+
+            // 带空格的号码不是 15 或 18 位
+            Assert.False(IdCardHelper.VerifyIdCardLength(" 110105491231002"));
+            Assert.ThrowsAny<Exception>(() => IdCardHelper.GetDoubleIDCard(" 110105491231002", out _, out _));
         }
 
         [Fact]
@@ -98,6 +102,11 @@ namespace Elledex.Tests
                 Assert.Equal(2, table.Rows.Count);
                 Assert.Equal("kpn", table.Rows[1]["CODE"]);
                 Assert.True(factory.GetServerTime() > DateTime.MinValue);
+
+                var insert = factory.NewSqlTextCommand("INSERT INTO T VALUES (@code)");
+                factory.NewAndAddDbParameter(insert, "@code", SqlDbType.NVarChar, "007");
+                insert.ExecuteNonQuery();
+                Assert.Equal("007", factory.NewSqlTextCommand("SELECT MIN(CODE) FROM T").ExecuteScalar());
             }
         }
     }

@@ -137,14 +137,13 @@ namespace Elledex.Convention.Models
         /// <returns></returns>
         public object Clone()
         {
-            // Every field is copied except LocalName, which stays null on the clone. SourceColumn
-            // and Validation are shared by reference, not copied, so the clone and the original
-            // use the same DataColumn and validator.
+            // Every field is copied. SourceColumn and Validation are shared by reference, not
+            // copied, so the clone and the original use the same DataColumn and validator.
             DataColumnModel xTarget = new DataColumnModel
             {
                 Code = this.Code,
                 Name = this.Name,
-
+                LocalName = this.LocalName,
                 Class = this.Class,
                 FieldType = this.FieldType,
                 Length = this.Length,
