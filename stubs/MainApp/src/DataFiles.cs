@@ -1,4 +1,5 @@
 using Elledex.Sqlite;
+using Elledex.Utils;
 using System.IO;
 using System.Windows.Forms;
 
@@ -17,10 +18,9 @@ namespace MainApp
         {
             Create(StandardFileName);
             Create(LabDataFileName);
-            var pluginsDir = Path.Combine(Application.StartupPath, "Plugins");
-            if (Directory.Exists(pluginsDir))
+            if (Directory.Exists(AppHelper.PluginsDir))
             {
-                foreach (var sqlFile in Directory.EnumerateFiles(pluginsDir, "*.dict.sql", SearchOption.AllDirectories))
+                foreach (var sqlFile in Directory.EnumerateFiles(AppHelper.PluginsDir, "*.dict.sql", SearchOption.AllDirectories))
                 {
                     Create(Path.ChangeExtension(sqlFile, ".cdb"));
                 }
