@@ -35,32 +35,39 @@ namespace Elledex.Common
         {
             //项目生成目录
             var list = new List<Assembly>();
-            // LoadFrom paths are relative, so the core assemblies are resolved against the current
-            // working directory rather than the executable folder.
+            // LoadFrom paths are combined with the application base directory, so the core
+            // assemblies are resolved against the executable folder.
             list.Add(Assembly.GetEntryAssembly());
+            var baseDir = AppDomain.CurrentDomain.BaseDirectory;
 
             //框架基础组件
-            list.Add(Assembly.LoadFrom("Elledex.Utils.dll"));
-            list.Add(Assembly.LoadFrom("Elledex.Common.dll"));
-            list.Add(Assembly.LoadFrom("Elledex.Convention.dll"));
-            list.Add(Assembly.LoadFrom("Elledex.Sqlite.dll"));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "Elledex.Utils.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "Elledex.Common.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "Elledex.Convention.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "Elledex.Sqlite.dll")));
 
             //核心业务组件
-            list.Add(Assembly.LoadFrom("Elledex.LisDataResolver.dll"));
-            list.Add(Assembly.LoadFrom("MM.LisDataTransfer.Database.dll"));
-            list.Add(Assembly.LoadFrom("MM.LisDataTransfer.dll"));
-            list.Add(Assembly.LoadFrom("MM.Plugins.Core.dll"));
-            list.Add(Assembly.LoadFrom("Elledex.ReportTemplate.Define.dll"));
-            list.Add(Assembly.LoadFrom("MM.InstrumentConnector.dll"));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "Elledex.LisDataResolver.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "MM.LisDataTransfer.Database.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "MM.LisDataTransfer.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "MM.Plugins.Core.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "Elledex.ReportTemplate.Define.dll")));
+            list.Add(Assembly.LoadFrom(Path.Combine(baseDir, "MM.InstrumentConnector.dll")));
 
             //扩展插件
             if (Directory.Exists(AppHelper.PluginsDir))
             {
-                // Every file in the plugin folder is loaded, not only DLLs; a non-assembly file
-                // makes LoadFile throw and aborts Init.
+                // Every file in the plugin folder is tried, not only DLLs; a non-assembly file
+                // is skipped.
                 foreach (var file in Directory.EnumerateFiles(AppHelper.PluginsDir))
                 {
-                    list.Add(Assembly.LoadFile(file));
+                    try
+                    {
+                        list.Add(Assembly.LoadFile(file));
+                    }
+                    catch (BadImageFormatException)
+                    {
+                    }
                 }
             }
 
