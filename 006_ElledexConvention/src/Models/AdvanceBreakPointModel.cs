@@ -140,7 +140,6 @@ namespace Elledex.Convention.Models
         /// <summary>
         /// R
         /// </summary>
-        [Newtonsoft.Json.JsonIgnore]
         public double? RValue { get; set; }
 
         /// <summary>
