@@ -113,7 +113,7 @@ namespace Elledex.Convention.Models.QuickAnalyze
 
         public string ErrorRatioStr { get { return ErrorRatio.ToString("P"); } }
 
-        public int InvalidTotal { get { return Total - ValidTotal; } }
+        public int InvalidTotal { get { return FilledTotal - ValidTotal; } }
 
         public double InvalidRatio { get { return FilledTotal == 0 ? 0d : InvalidTotal * 1d / FilledTotal; } }
 
