@@ -167,9 +167,9 @@ namespace Elledex.Convention.Models.QuickAnalyze
                         // to Code.
                         return Items.Select(w => w.Value).OrderBy(o => o.Code).OrderBy(o => o.Name).OrderBy(o => o.FilledTotal).OrderBy(o => o.STotal).OrderBy(o => o.ITotal).OrderBy(o => o.RTotal).OrderBy(o => o.SRatio).OrderBy(o => o.IRatio).OrderBy(o => o.RRatio);
                     case "SD":
-                        return Items.Select(w => w.Value).OrderBy(o => o.Code).OrderBy(o => o.Name).OrderBy(o => o.FilledTotal).OrderBy(o => o.STotal).OrderBy(o => o.ITotal).OrderBy(o => o.RTotal).OrderBy(o => o.SRatio).OrderBy(o => o.IRatio).OrderBy(o => o.RRatio);
+                        return Items.Select(w => w.Value).OrderByDescending(o => o.Code).OrderByDescending(o => o.Name).OrderByDescending(o => o.FilledTotal).OrderByDescending(o => o.STotal).OrderByDescending(o => o.ITotal).OrderByDescending(o => o.RTotal).OrderByDescending(o => o.SRatio).OrderByDescending(o => o.IRatio).OrderByDescending(o => o.RRatio);
                     case "RD":
-                        return Items.Select(w => w.Value).OrderBy(o => o.Code).OrderBy(o => o.Name).OrderBy(o => o.FilledTotal).OrderBy(o => o.STotal).OrderBy(o => o.ITotal).OrderBy(o => o.RTotal).OrderBy(o => o.SRatio).OrderBy(o => o.IRatio).OrderBy(o => o.RRatio);
+                        return Items.Select(w => w.Value).OrderBy(o => o.Code).OrderBy(o => o.Name).OrderBy(o => o.FilledTotal).OrderBy(o => o.STotal).OrderBy(o => o.ITotal).OrderBy(o => o.RTotal).OrderBy(o => o.SRatio).OrderBy(o => o.IRatio).OrderByDescending(o => o.RRatio);
                 }
             }
             // Default ordering for any other OrderByType value.
