@@ -100,7 +100,8 @@ namespace Elledex.Convention.Models
                         // score, which is not clamped.
                         var rr = (w.Value.Ratio.Value - sdrr.Average) / sdrr.Average;
 
-                        result[w.Key] = ff - ff * rr;
+                        // A zero reference average has no relative excess, so the item scores 0.
+                        result[w.Key] = sdrr.Average == 0.0 ? 0.0 : ff - ff * rr;
                     }
                 }
 
