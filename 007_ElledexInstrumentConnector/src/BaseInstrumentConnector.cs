@@ -52,8 +52,8 @@ namespace Elledex.InstrumentConnector
 
         /// <summary>
         /// Returns (-1, "") for a future birthdate. Same calendar day counts as 1 day. Within the
-        /// same month the unit is days, within the same year it is whole weeks rounded up, and
-        /// otherwise calendar years.
+        /// same month the unit is days, under one year it is whole weeks rounded up, and
+        /// otherwise completed years.
         /// </summary>
         protected (int age, string unit) GetCurrentAgeInfo(DateTime birthdate)
         {
@@ -72,7 +72,7 @@ namespace Elledex.InstrumentConnector
             {
                 return ((currentDate - birthdate).Days, "d");
             }
-            if (birthdate.Year == currentDate.Year)
+            if (birthdate.AddYears(1) > currentDate)
             {
                 // Example: 15 days gives 15 / 7 = 2 with remainder 1, so 3 weeks. Days are whole
                 // elapsed days, so the time of day of both dates affects the count.
@@ -81,9 +81,13 @@ namespace Elledex.InstrumentConnector
                 int mod = daysDiff % 7 > 0 ? 1 : 0;
                 return (result + mod, "w");
             }
-            // Years are only the difference of year numbers, so a birthday later in the year still
-            // counts a full year, and 31 Dec to 1 Jan gives 1 y.
-            return (currentDate.Year - birthdate.Year, "y");
+            // Years are completed years, so a birthday later in the current year is not yet counted.
+            int years = currentDate.Year - birthdate.Year;
+            if (birthdate.AddYears(years) > currentDate)
+            {
+                years--;
+            }
+            return (years, "y");
         }
 
         protected virtual string BuildCheckNum(InstrumentConnectorRegisterInfo info)
