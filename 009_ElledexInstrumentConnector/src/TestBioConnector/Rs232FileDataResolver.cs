@@ -186,7 +186,7 @@ namespace Elledex.InstrumentConnector {
                 if (string.IsNullOrEmpty(sectionPliceString[i])) continue;
 
                 // 解析出单项的键与值
-                string key = sectionPliceString[i].Substring(0, 2);
+                string key = sectionPliceString[i].Length < 2 ? sectionPliceString[i] : sectionPliceString[i].Substring(0, 2);
                 string value = null;
                 // A field holding only its two-letter code, such as the "ra" or "zz" markers, gets
                 // a null Value rather than an empty string.
