@@ -121,8 +121,8 @@ namespace Elledex.InstrumentConnector
                 return null;
             }
             // A six-digit value is taken as yyMMdd and given the current century from today's
-            // year, so "250131" read in 2025 becomes "20250131"; the century is never rolled back,
-            // so a two-digit birth year in the previous century comes out a hundred years late.
+            // year, so "250131" read in 2025 becomes "20250131"; the century is not rolled back
+            // here, ToPastDate does that for a birthdate.
             if (nodeValue.Length == 6)
             {
                 nodeValue = DateTime.Today.Year.ToString().Substring(0, 2) + nodeValue;
@@ -226,7 +226,7 @@ namespace Elledex.InstrumentConnector
             {
                 PatientIdentifier = ReadNodeStringValueByNodeName(patientInformationNode, "patientIdentifier"),
                 LastName = ReadNodeStringValueByNodeName(patientInformationNode, "lastName"),
-                Birthdate = ReadNodeDateValueByNodeName(patientInformationNode, "birthdate"),
+                Birthdate = ToPastDate(ReadNodeDateValueByNodeName(patientInformationNode, "birthdate")),
                 Sex = ReadNodeStringValueByNodeName(patientInformationNode, "sex"),
                 PatientVisitNumber = ReadNodeStringValueByNodeName(patientInformationNode, "patientVisitNumber"),
                 PhysicianIdentifier = ReadNodeStringValueByNodeName(patientInformationNode, "physicianIdentifier"),
@@ -242,6 +242,17 @@ namespace Elledex.InstrumentConnector
                 Comment = ReadComment(patientInformationNode, "comment")
             };
             return patientInfomation;
+        }
+
+        private static DateTime? ToPastDate(DateTime? value)
+        {
+            // A birthdate cannot lie in the future, so a two-digit year placed in the current
+            // century that lands after today belongs to the previous century.
+            if (value.HasValue && value.Value > DateTime.Today)
+            {
+                return value.Value.AddYears(-100);
+            }
+            return value;
         }
 
         private MylaFtpDataItemComment ReadComment(XmlNode parentNode, string commentNodeName = "comment")
@@ -312,9 +323,9 @@ namespace Elledex.InstrumentConnector
 
             // The comment is read a second time from inside the specimen's comment element, so a
             // nested comment/comment replaces the one read above, and when none is nested the
-            // earlier value is replaced with null.
+            // earlier value is kept.
             XmlNode commentNode = specimenNode.SelectSingleNode("comment");
-            if (commentNode != null)
+            if (commentNode != null && commentNode.SelectSingleNode("comment") != null)
             {
                 specimen.Comment = ReadComment(commentNode, "comment");
             }
@@ -431,7 +442,7 @@ namespace Elledex.InstrumentConnector
         {
             var id = new MylaFtpDataItemRrToTeReVaId()
             {
-                IdentificationConfidenceCode = ReadNodeStringValueByNodeName(identificationNode, "IdentificationConfidenceCode"),
+                IdentificationConfidenceCode = ReadNodeStringValueByNodeName(identificationNode, "identificationConfidenceCode"),
                 IdentificationConfidence = ReadNodeStringValueByNodeName(identificationNode, "identificationConfidence"),
                 BioNumber = ReadNodeStringValueByNodeName(identificationNode, "bioNumber"),
                 Probability = ReadNodeStringValueByNodeName(identificationNode, "probability"),
