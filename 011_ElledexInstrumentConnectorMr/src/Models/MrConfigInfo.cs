@@ -89,8 +89,9 @@ namespace Elledex.InstrumentConnector.Mr.Models
                 StartingTime = startingTime;
             }
 
-            // Each DbServer key sets its value only when present; DbServer must already exist,
-            // since it is never created here.
+            // Each DbServer key sets its value only when present; DbServer is created here
+            // when it does not exist yet.
+            DbServer = DbServer ?? new MrDbServerInfo();
             if (keyValues.TryGetValue("DbServer.ConnectionString", out string connStr))
             {
                 DbServer.ConnectionString = connStr;
