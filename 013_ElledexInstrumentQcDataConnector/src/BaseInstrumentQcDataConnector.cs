@@ -164,20 +164,23 @@ public abstract class BaseInstrumentQcDataConnector : IInstrumentQcDataConnector
         if (birthdate.Year == now.Year && birthdate.Month == now.Month)
             return ((now - birthdate).Days, "d");
 
-        // 出生日期的年=当前日期的年，则
-        if (birthdate.Year == now.Year)
+        // 出生未满一年，则
+        if (birthdate.AddYears(1) > now)
         {
-            // Same-year births are counted in weeks and any part week rounds up; for example, 15
-            // days gives 15 / 7 = 2 with remainder 1, so 3 weeks.
+            // Births under one year are counted in weeks and any part week rounds up; for
+            // example, 15 days gives 15 / 7 = 2 with remainder 1, so 3 weeks.
             var diffDays = (now - birthdate).Days;
             var days = diffDays / 7;
             var rightDays = diffDays % 7 > 0 ? 1 : 0;
             return (days + rightDays, "w");
         }
 
-        // Only the calendar years are subtracted, so a birthday later in the year still counts:
-        // born December of last year and now January gives 1 year.
-        return (now.Year - birthdate.Year, "y");
+        // Calendar years are subtracted, minus one if this year's birthday has not yet arrived:
+        // born December 2000 and now January 2020 gives 19 years.
+        var age = now.Year - birthdate.Year;
+        if (birthdate.Date > now.Date.AddYears(-age))
+            age--;
+        return (age, "y");
     }
 
     /// <summary>
