@@ -980,7 +980,7 @@ namespace Elledex.LisDataTransfer
 
                     // The method drives which per-method field code of the antibiotic is used; an
                     // empty entry for that method leaves the field code unchanged.
-                    switch (item.Method.ToUpper())
+                    switch ((item.Method ?? string.Empty).ToUpper())
                     {
                         case "MIC":
                             if (item.FieldCode != anti.Method_Mic && !string.IsNullOrEmpty(anti.Method_Mic))
