@@ -1107,6 +1107,7 @@ namespace Elledex.LisDataTransfer.Database
 
             // A new connection is opened from the stored configuration and kept in _connection, so
             // later commands run on this connection.
+            Disconnect();
             string connectionString = ReadConnectionString();
             _connection = BuildDbConnection(connectionString);
             _connection.Open();
