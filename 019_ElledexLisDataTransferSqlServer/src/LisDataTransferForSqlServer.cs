@@ -329,7 +329,14 @@ namespace Elledex.LisDataTransfer.SqlServer
         /// <returns></returns>
         protected override string GetRetrieveAllDetailsDataSqlText(int topX)
         {
-            return $"SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+            if (topX == 0)
+            {
+                return $"SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+            }
+            else
+            {
+                return $"SELECT * FROM T_CASE_TESTRESULT WHERE CASE_ID IN (SELECT TOP {topX} ID FROM T_CASE ORDER BY DATE_OF_VISIT, PATIENT_ID) ORDER BY CASE_ID, ID";
+            }
         }
 
         /// <summary>
