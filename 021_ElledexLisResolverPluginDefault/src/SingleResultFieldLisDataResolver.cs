@@ -349,7 +349,7 @@ namespace Elledex.LisResolverPlugin.Default
                                 // uppercased header. Later code looks columns up by standard names
                                 // such as PATIENT_ID, so the headers must already use them or be
                                 // matched here.
-                                var standardField = keyFieldMaps.FirstOrDefault(w => w.LisFieldName == upperCaseColName);
+                                var standardField = keyFieldMaps.FirstOrDefault(w => !string.IsNullOrEmpty(w.LisFieldName) && w.LisFieldName == upperCaseColName);
                                 var column = new DataColumn(standardField == null ? upperCaseColName : standardField.StandardFieldName, typeof(string));
                                 // Caption keeps the header as written, since ColumnName is
                                 // uppercased.
@@ -389,6 +389,7 @@ namespace Elledex.LisResolverPlugin.Default
             // built in GenerateRawWhonetDataTable, or the copy below writes to a missing column.
             var hasGenderCol = rawLisData.Columns.Contains("SEX");
             var hasAgeCol = rawLisData.Columns.Contains("AGE");
+            var hasAgeUnitCol = rawLisData.Columns.Contains("AGE_UNIT");
             var hasSpecCode = rawLisData.Columns.Contains("SPEC_CODE");
             var hasWard = rawLisData.Columns.Contains("WARD");
             var hasDepart = rawLisData.Columns.Contains("DEPARTMENT");
@@ -500,7 +501,7 @@ namespace Elledex.LisResolverPlugin.Default
                     }
                     if (hasAgeCol)
                     {
-                        currentRow["AGE"] = listRow.Field<string>("AGE");
+                        currentRow["AGE"] = hasAgeUnitCol ? listRow.Field<string>("AGE") + listRow.Field<string>("AGE_UNIT") : listRow.Field<string>("AGE");
                     }
                     if (hasSpecCode)
                     {
