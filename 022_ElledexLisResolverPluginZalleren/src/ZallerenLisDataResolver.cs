@@ -617,6 +617,10 @@ namespace Elledex.LisResolverPlugin.Zalleren
                     // result value still count when the drug name is not in the chosen map, and
                     // also when no result column had a value at all.
                     var lisDrugName = item.Field<string>("DRUG_NAME");
+                    if (lisDrugName == null)
+                    {
+                        continue;
+                    }
                     if (notMatchDrugMap.ContainsKey(lisDrugName))
                     {
                         notMatchDrugMap[lisDrugName]++;
