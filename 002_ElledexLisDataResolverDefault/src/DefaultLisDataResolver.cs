@@ -241,12 +241,11 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
                             foreach (var item in ReadFileColumnByFirstLine(line, separator, encoding))
                             {
                                 string upperCaseColName = item.ToUpper();
-                                // Every LisFieldName in the key map is empty, so only an empty
-                                // header cell matches, and it is renamed to the first standard
-                                // field. Other headers become their upper-cased text. A second
-                                // column with the same name makes Columns.Add throw
+                                // Every LisFieldName in the key map is empty, and an empty one
+                                // matches no header, so headers become their upper-cased text. A
+                                // second column with the same name makes Columns.Add throw
                                 // DuplicateNameException.
-                                var standardFieldMap = list.FirstOrDefault(w => w.LisFieldName == upperCaseColName);
+                                var standardFieldMap = list.FirstOrDefault(w => !string.IsNullOrEmpty(w.LisFieldName) && w.LisFieldName == upperCaseColName);
                                 var column = new DataColumn(standardFieldMap != null ? standardFieldMap.StandardFieldName : upperCaseColName, typeof(string));
                                 // The caption keeps the header text as written, before
                                 // upper-casing.
@@ -291,6 +290,7 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
             // match.
             bool hasSexColumn = rawLisData.Columns.Contains("SEX");
             bool hasAgeColumn = rawLisData.Columns.Contains("AGE");
+            bool hasAgeUnitColumn = rawLisData.Columns.Contains("AGE_UNIT");
             bool hasSpecCodeColumn = rawLisData.Columns.Contains("SPEC_CODE");
             bool hasWardColumn = rawLisData.Columns.Contains("WARD");
             bool hasDeptColumn = rawLisData.Columns.Contains("DEPARTMENT");
@@ -389,7 +389,7 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
                     }
                     if (hasAgeColumn)
                     {
-                        currentRow["AGE"] = listRow.Field<string>("AGE");
+                        currentRow["AGE"] = hasAgeUnitColumn ? listRow.Field<string>("AGE") + listRow.Field<string>("AGE_UNIT") : listRow.Field<string>("AGE");
                     }
                     if (hasSpecCodeColumn)
                     {

@@ -249,12 +249,10 @@ namespace Elledex.LisResolverPlugin.Default
                             foreach (string fieldName in this.ReadFileColumnByFirstLine(curLine, separator, encoding))
                             {
                                 string upperCaseColName = fieldName.ToUpper();
-                                // Every LisFieldName in GetKeyFieldMapList is empty. So a header
-                                // matches a map item only when the header itself is empty, and
-                                // then it becomes the first item's StandardFieldName. Other
-                                // headers are kept upper-cased. Two headers with the same
-                                // resulting name make Columns.Add throw.
-                                var fieldMapItem = fieldMapList.FirstOrDefault(w => w.LisFieldName == upperCaseColName);
+                                // Every LisFieldName in GetKeyFieldMapList is empty, and an empty
+                                // one matches no header, so headers are kept upper-cased. Two
+                                // headers with the same resulting name make Columns.Add throw.
+                                var fieldMapItem = fieldMapList.FirstOrDefault(w => !string.IsNullOrEmpty(w.LisFieldName) && w.LisFieldName == upperCaseColName);
                                 DataColumn col = new DataColumn(fieldMapItem != null ? fieldMapItem.StandardFieldName : upperCaseColName, typeof(string));
                                 col.Caption = fieldName;
                                 lisDataTable.Columns.Add(col);
@@ -294,6 +292,7 @@ namespace Elledex.LisResolverPlugin.Default
 
             bool hasSexColumn = rawLisData.Columns.Contains("SEX");
             bool hasAgeColumn = rawLisData.Columns.Contains("AGE");
+            bool hasAgeUnitColumn = rawLisData.Columns.Contains("AGE_UNIT");
             bool hasSpecCodeColumn = rawLisData.Columns.Contains("SPEC_CODE");
             bool hasWardColumn = rawLisData.Columns.Contains("WARD");
             bool hasDepartmentColumn = rawLisData.Columns.Contains("DEPARTMENT");
@@ -387,7 +386,7 @@ namespace Elledex.LisResolverPlugin.Default
                     }
                     if (hasAgeColumn)
                     {
-                        currentRow["AGE"] = lisDataRow.Field<string>("AGE");
+                        currentRow["AGE"] = hasAgeUnitColumn ? lisDataRow.Field<string>("AGE") + lisDataRow.Field<string>("AGE_UNIT") : lisDataRow.Field<string>("AGE");
                     }
                     if (hasSpecCodeColumn)
                     {
