@@ -370,8 +370,13 @@ namespace Elledex.LisDataTransfer.MariaDB
         protected override string GetRetrieveAllDetailsDataSqlText(int topX)
         {
             // The rows are ordered by CASE_ID, so all results for one case are next to each other.
-            // ID is auto-increment, so within a case the rows come in insert order.
-            return $@"SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+            // ID is auto-increment, so within a case the rows come in insert order. A topX other
+            // than 0 keeps the results of the cases GetRetrieveAllDataSqlText returns.
+            if (0 == topX)
+            {
+                return $@"SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+            }
+            return $@"SELECT A.* FROM T_CASE_TESTRESULT AS A INNER JOIN (SELECT ID FROM T_CASE ORDER BY DATE_OF_VISIT, PATIENT_ID LIMIT 0,{topX}) AS B ON A.CASE_ID = B.ID ORDER BY A.CASE_ID, A.ID";
         }
 
         /// <summary>

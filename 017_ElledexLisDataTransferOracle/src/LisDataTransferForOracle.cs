@@ -440,9 +440,11 @@ END;
         /// <param name="topX">仅返回前 topX 主表记录对应的明细记录。0 代表查询全部记录。</param>
         protected override string GetRetrieveAllDetailsDataSqlText(int topX)
         {
-            // Returns all result rows, grouped by CASE_ID, so the details for each case come back
-            // next to each other.
-            return "SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+            // Result rows are grouped by CASE_ID, so the details for each case come back next to
+            // each other. A topX other than 0 keeps the first topX cases.
+            if (topX == 0)
+                return "SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+            return string.Format("SELECT * FROM T_CASE_TESTRESULT WHERE CASE_ID IN (SELECT ID FROM (SELECT ID FROM T_CASE ORDER BY DATE_OF_VISIT, PATIENT_ID) WHERE ROWNUM <= {0}) ORDER BY CASE_ID, ID", topX);
         }
 
         /// <summary>

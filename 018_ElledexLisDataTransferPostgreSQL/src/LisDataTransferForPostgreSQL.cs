@@ -306,9 +306,10 @@ public class LisDataTransferForPostgreSQL : BaseLisDataTransferForDatabase
 
     protected override string GetRetrieveAllDetailsDataSqlText(int topX)
     {
-        // This query always returns every result row, sorted by case and then by the SERIAL ID, so
-        // each case's results come out in the order they were inserted.
-        return "SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+        // Result rows are sorted by case and then by the SERIAL ID, so each case's results come
+        // out in the order they were inserted. A topX other than 0 keeps the first topX cases.
+        if (topX == 0) return "SELECT * FROM T_CASE_TESTRESULT ORDER BY CASE_ID, ID";
+        return $"SELECT * FROM T_CASE_TESTRESULT WHERE CASE_ID IN (SELECT ID FROM T_CASE ORDER BY DATE_OF_VISIT, PATIENT_ID LIMIT {topX}) ORDER BY CASE_ID, ID";
     }
 
     protected override string GetRetrieveByDataStateSqlText(MmDataState dataState, int topX)
