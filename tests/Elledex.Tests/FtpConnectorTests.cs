@@ -76,10 +76,12 @@ namespace Elledex.Tests
             Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA AS D INNER JOIN T_INSTRUMENT_DATAFILE AS F ON D.FILE_ID = F.ID"));
         }
 
-        [Fact]
-        public void AnRs232FileIsArchivedUnderComWithoutRows()
+        [Theory]
+        [InlineData("")]
+        [InlineData("\n")]
+        public void AnRs232FileIsArchivedUnderComWithoutRows(string ending)
         {
-            PutOnFtp(Myla, "com1.txt", "mtrsl|iiMYLA|isSN1|piP300|pnTest|siS300|s0S300|ciS300|zz|");
+            PutOnFtp(Myla, "com1.txt", "mtrsl|iiMYLA|isSN1|piP300|pnTest|siS300|s0S300|ciS300|zz|" + ending);
 
             var output = Start(Myla);
 

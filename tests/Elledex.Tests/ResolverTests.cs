@@ -88,6 +88,19 @@ namespace Elledex.Tests
             AssertConverted(output);
         }
 
+        [Theory]
+        [InlineData(Default, "METHOD\tMIC\tKB\tETEST", "MIC\t2\t\t", "kb\t\t25\t")]
+        [InlineData(MultipleResultField, "METHOD\tMIC\tKB\tETEST", "MIC\t2\t\t", "kb\t\t25\t")]
+        [InlineData(SingleResultField, "METHOD\tRESULT", "MIC\t2", "KB\t25")]
+        public void TheAgeUnitFollowsTheAgeAndATrailingSeparatorIsRead(string resolverId, string resultColumns, string amikacin, string ciprofloxacin)
+        {
+            var (exitCode, output) = Resolve(resolverId, Header + "DRUG_NAME\t" + resultColumns + "\tAGE_UNIT\t\n"
+                + Patients + "阿米卡星\t" + amikacin + "\t岁\t\n" + Patients + "环丙沙星\t" + ciprofloxacin + "\t岁\t\n");
+
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("P1\tZhang\tS1\t2024-01-02\tur\teco\tm\t35岁\tICU\t2\t25", output);
+        }
+
         [Fact]
         public void SingleResultFieldResolverNeedsTheMethodColumn()
         {
@@ -97,11 +110,13 @@ namespace Elledex.Tests
             Assert.Contains("缺少关键字段“药敏方法”，无法转换！", output);
         }
 
-        [Fact]
-        public void ZallerenResolverConvertsAFile()
+        [Theory]
+        [InlineData("")]
+        [InlineData("P1\tZhang\tm\t35\tICU\tS1\t2024-01-02\t尿\t大肠埃希菌\n")]
+        public void ZallerenResolverConvertsAFile(string lineWithoutADrug)
         {
             var (exitCode, output) = Resolve(Zalleren, "PATIENTID\tPATIENTNAME\tPATIENTSEX\tPATIENTAGE\tTODEPARTMENT\tSAMPLEID\tPYRQ\tSAMPLESOURCE\tORGNAME\tANTINAME\tVALUE_MIC\tVALUE_ETEST\tVALUE\n"
-                + Patients + "阿米卡星\t2\t\t\n" + Patients + "环丙沙星\t\t\t25\n" + Patient2 + "美罗培南\t\t0.5\t\n");
+                + Patients + "阿米卡星\t2\t\t\n" + Patients + "环丙沙星\t\t\t25\n" + lineWithoutADrug + Patient2 + "美罗培南\t\t0.5\t\n");
 
             Assert.True(exitCode == 0, output);
             AssertConverted(output);
