@@ -1,5 +1,5 @@
 // 替身：Oracle.ManagedDataAccess.Client 没有可用的 .NET Framework 包，本机也没有 Oracle 服务器。
-// 只含 017 调用的成员，供 017 编译和加载；打开连接时抛出异常，说明此处没有 Oracle 客户端。
+// 只含 MM.LisDataTransfer.Oracle 调用的成员，供它编译和加载；打开连接时抛出异常，说明此处没有 Oracle 客户端。
 using System;
 using System.Data;
 using System.Data.Common;
