@@ -437,6 +437,12 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
                     result.Rows.Add(currentRow);
                 }
 
+                // A line without a drug (a culture without susceptibility results) adds no result.
+                if (listRow.Field<string>("DRUG_NAME") == null)
+                {
+                    continue;
+                }
+
                 // Whether a METHOD column exists decides how the result value is chosen. With it,
                 // the method text picks the column; without it, the first non-empty of MIC, KB,
                 // ETEST is used.
@@ -449,8 +455,6 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
                     {
                         // 保存抗生素字典
                         string item = listRow.Field<string>("DRUG_NAME");
-                        // DRUG_NAME is used as a dictionary key here, so a row with a null drug
-                        // name makes the key lookup throw ArgumentNullException.
                         if (drugDataMap.ContainsKey(item))
                         {
                             drugDataMap[item]++;

@@ -441,6 +441,12 @@ namespace Elledex.LisResolverPlugin.Default
                     whonetDataTable.Rows.Add(currentRow);
                 }
 
+                // A line without a drug (a culture without susceptibility results) adds no result.
+                if (lisDataRow.Field<string>("DRUG_NAME") == null)
+                {
+                    continue;
+                }
+
                 if (hasMethodColumn)
                 {
 

@@ -250,7 +250,7 @@ namespace Elledex.LisDataTransfer
             int ok = 0;
             // One connection serves every record in the list; each record gets its own
             // transaction, so records committed before a failure stay committed.
-            SQLiteConnection conn = (SQLiteConnection)localDbConnections.OpenUserLabDatabase();
+            using SQLiteConnection conn = (SQLiteConnection)localDbConnections.OpenUserLabDatabase();
 
             // Records whose state is DELETE or DEL are skipped here and count toward neither ok
             // nor the progress total; RemoveLisDataFromUserDb handles them.
@@ -350,7 +350,7 @@ namespace Elledex.LisDataTransfer
             IDatabaseConnections localDbConnections)
         {
             int ok = 0;
-            SQLiteConnection conn = (SQLiteConnection)localDbConnections.OpenUserLabDatabase();
+            using SQLiteConnection conn = (SQLiteConnection)localDbConnections.OpenUserLabDatabase();
             // Unlike the merge, all deletions share one transaction: a failure on any record rolls
             // back every deletion in the list.
             SQLiteTransaction transaction = conn.BeginTransaction();
@@ -970,12 +970,10 @@ namespace Elledex.LisDataTransfer
                 }
                 else if (_antibioticDict.TryGetValue(item.AntibioticCode, out AntibioticModel anti))
                 {
-                    // On this path the name is set from DisplayName, while the known-field path
-                    // above uses LocalName.
-                    if (item.AntibioticCnName != anti.DisplayName)
+                    if (item.AntibioticCnName != anti.LocalName)
                     {
-                        item.AntibioticCnName = anti.DisplayName;
-                        mergeLisDataLogEvent(rowIndex, rowCount, "警告", $"流水号“{lisDataModel.IdNum}”抗生素名称“{antiNameFrom}”更正为“{anti.DisplayName}”");
+                        item.AntibioticCnName = anti.LocalName;
+                        mergeLisDataLogEvent(rowIndex, rowCount, "警告", $"流水号“{lisDataModel.IdNum}”抗生素名称“{antiNameFrom}”更正为“{anti.LocalName}”");
                     }
 
                     // The method drives which per-method field code of the antibiotic is used; an

@@ -16,6 +16,8 @@ namespace Elledex.Tests
 
         private const string Patients = "P1\tZhang\tm\t35\tICU\tS1\t2024-01-02\t尿\t大肠埃希菌\t";
         private const string Patient2 = "P2\tLi\tf\t3m\tPED\tS2\t2024-01-03\t血\t金葡\t";
+        private const string LineWithoutADrug = "P3\tWang\tm\t50\tICU\tS3\t2024-01-04\t尿\t大肠埃希菌\n";
+        private const string ConvertedWithoutADrug = "P3\tWang\tS3\t2024-01-04\tur\teco\tm\t50\tICU\t";
         private const string Header = "PATIENT_ID\tFULL_NAME\tSEX\tAGE\tWARD\tSPEC_NUM\tSPEC_DATE\tSPEC_TYPE\tORGANISM\t";
 
         private static (int exitCode, string output) Resolve(string resolverId, string lisText, Encoding encoding = null)
@@ -42,10 +44,11 @@ namespace Elledex.Tests
         public void DefaultResolverConvertsAFileWithMethodColumn()
         {
             var (exitCode, output) = Resolve(Default, Header + "DRUG_NAME\tMETHOD\tMIC\tKB\tETEST\n"
-                + Patients + "阿米卡星\tMIC\t2\t\t\n" + Patients + "环丙沙星\tkb\t\t25\t\n" + Patient2 + "美罗培南\tETEST\t\t\t0.5\n");
+                + Patients + "阿米卡星\tMIC\t2\t\t\n" + Patients + "环丙沙星\tkb\t\t25\t\n" + LineWithoutADrug + Patient2 + "美罗培南\tETEST\t\t\t0.5\n");
 
             Assert.True(exitCode == 0, output);
             AssertConverted(output);
+            Assert.Contains(ConvertedWithoutADrug, output);
             Assert.Contains("美罗培南_NE", output);
         }
 
@@ -63,10 +66,11 @@ namespace Elledex.Tests
         public void MultipleResultFieldResolverWithoutMethodAndEtestColumns()
         {
             var (exitCode, output) = Resolve(MultipleResultField, Header + "DRUG_NAME\tMIC\tKB\n"
-                + Patients + "阿米卡星\t2\t\n" + Patients + "环丙沙星\t\t25\n" + Patients + "庆大霉素\t\t\n");
+                + Patients + "阿米卡星\t2\t\n" + Patients + "环丙沙星\t\t25\n" + Patients + "庆大霉素\t\t\n" + LineWithoutADrug);
 
             Assert.True(exitCode == 0, output);
             Assert.Contains("P1\tZhang\tS1\t2024-01-02\tur\teco\tm\t35\tICU\t2\t25", output);
+            Assert.Contains(ConvertedWithoutADrug, output);
         }
 
         [Fact]

@@ -77,6 +77,8 @@ namespace Elledex.Tests
         public void MergeWritesCasesIntoLabDataAndMarksThem(string transferId)
         {
             Reset(transferId);
+            // 字段代码不在标准字段表中的已知抗生素：按抗生素更正字段代码，名称取其中文名
+            ExecuteSql(transferId, "UPDATE T_CASE_TESTRESULT SET FIELD_CODE = 'VAN_X' WHERE ID_NUM = 'S20210331A000011-1' AND ANTIBIOTIC_CODE = 'VAN'");
 
             var (exitCode, output) = AppRunner.Run("transfer", transferId, "merge", "2");
 
@@ -89,6 +91,8 @@ namespace Elledex.Tests
             Assert.Equal(29L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
             Assert.Equal("bl|eco|大肠埃希菌|adu", AppRunner.LabDataScalar("SELECT SPECIMEN_CODE || '|' || ORGANISM_CODE || '|' || ORGANISM_LOCALNAME || '|' || PATIENT_AGE_TYPE FROM T_DATA WHERE ID_NUM = 'S20210331A000011-1'"));
             Assert.Equal("15|R", AppRunner.LabDataScalar("SELECT TEST_VALUE || '|' || TEST_RESULT FROM T_DATA_DETAILS WHERE ID_NUM = 'S20210331A000011-1' AND STD_FIELD_CODE = 'AMK_ND30'"));
+            Assert.Equal("VAN_ND30|万古霉素", AppRunner.LabDataScalar("SELECT STD_FIELD_CODE || '|' || ANTI_NAME FROM T_DATA_DETAILS WHERE ID_NUM = 'S20210331A000011-1' AND ANTI_CODE = 'VAN'"));
+            Assert.DoesNotContain("抗生素名称“万古霉素”更正为", output);
             Assert.Contains("count: 2", AppRunner.Run("transfer", transferId, "count", "Processed").output);
         }
 
