@@ -837,7 +837,7 @@ namespace Elledex.InstrumentConnector.Mr {
                         return 15;
                     }
                     if (!detailsRow.IsNull("UPDATE_TIME") && !detailsRow.IsNull("UPDATE_USER_ID")) {
-                        return 6;
+                        return 16;
                     }
                 }
             }

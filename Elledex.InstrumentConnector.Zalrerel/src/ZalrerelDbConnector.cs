@@ -491,6 +491,11 @@ namespace Elledex.InstrumentConnector.Zalrerel
             {
                 this.WriteIsolateInfoFromIdResult(result, writeLogEvent);
             }
+            // 无鉴定结果时，将“质谱识别结果”的细菌列表转为标准细菌列表
+            else if (result.MsResults != null && result.MsResults.Count > 0)
+            {
+                this.WriteIsolateInfoFromMsResult(result, writeLogEvent);
+            }
         }
 
         private IList<ZalrerelIdResultModel> BuildIdResultList(string idResult)
@@ -1623,13 +1628,6 @@ ORDER BY a.UpdateDate, r.UpdateDate, a.SendDate, a.SampleIndex",
             {
                 // 忽略 ICR 药物，ICR 药物的结果需要单独转换。
                 if (phenoCode.Equals("ICR", StringComparison.CurrentCultureIgnoreCase) || phenoCode.Equals("无ICR", StringComparison.CurrentCultureIgnoreCase))
-                {
-                    continue;
-                }
-
-                // Phenotype codes with no map entry are dropped silently. Because of this, the
-                // lookup below always finds an entry.
-                if (!_dlAntiMapItems.ContainsKey(phenoCode))
                 {
                     continue;
                 }

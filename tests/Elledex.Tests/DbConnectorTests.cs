@@ -95,21 +95,27 @@ namespace Elledex.Tests
             AppRunner.Run("connector", "Zalrerel", "settings", "StartingTime=");
             AppRunner.ExecuteSql("MariaDB", "zalrerel", "DELETE FROM lis_result; DELETE FROM lis_application; "
                 + "INSERT INTO lis_application (SampleIndex, SPEC_NUM, PATIENT_ID, FULL_NAME, AGE, SEX, WARD, Specimen, SendDate, SPEC_DATE, Updated, UpdateDate) "
-                + "VALUES (1001, 'S100', 'P100', '王五', '45', '男', 'ICU', 'urine', '2025-02-01 09:00', '2025-02-01 08:00', 0, '2025-02-01 10:00'); "
-                + "INSERT INTO lis_result (ID, SampleIndex, Remark, IdResult, AstDrugResult, DATE_DATA, Updated, UpdateDate) "
-                + "VALUES (7, 1001, 'R', 'BT1,1,CARD1,大肠埃希菌,ECO,G-,纯,10^5|', '2,CARD2,AST-GN,ECO,AK,2,A,S,16&32&64,1|2,CARD2,AST-GN,ECO,CIP,0.25,A,S,1&2&4,1|', "
-                + "'2025-02-01S,接1次,2025-02-02|', 0, '2025-02-01 10:00')");
+                + "VALUES (1001, 'S100', 'P100', '王五', '45', '男', 'ICU', 'urine', '2025-02-01 09:00', '2025-02-01 08:00', 0, '2025-02-01 10:00'), "
+                + "(1002, 'S200', 'P200', '赵六', '50', '女', 'ICU', 'blood', '2025-02-01 09:00', '2025-02-01 08:00', 0, '2025-02-01 10:00'); "
+                + "INSERT INTO lis_result (ID, SampleIndex, Remark, IdResult, MSResult, AstDrugResult, AstPhenoResult, DATE_DATA, Updated, UpdateDate) "
+                + "VALUES (7, 1001, 'R', 'BT1,1,CARD1,大肠埃希菌,ECO,G-,纯,10^5|', NULL, '2,CARD2,AST-GN,ECO,AK,2,A,S,16&32&64,1|2,CARD2,AST-GN,ECO,CIP,0.25,A,S,1&2&4,1|', "
+                + "'2,CARD2,XYZ|', '2025-02-01S,接1次,2025-02-02|', 0, '2025-02-01 10:00'), "
+                // 只有质谱识别结果的样本
+                + "(8, 1002, NULL, NULL, 'T1,A1,肺炎克雷伯菌,MS,9.9,BT2,KPN,G-,纯,10^5|', '2,CARD3,AST-GN,KPN,MEM,0.5,A,S,1&2&4,1|', NULL, NULL, 0, '2025-02-01 10:00')");
 
             var (_, output) = Start("Zalrerel");
 
             Assert.Contains("  S100-1\tP100\tS100\tur\teco\tDL\n    AMK_NM\t2\tS\n    CIP_NM\t0.25\tS", output);
-            Assert.Equal("1001-7-S100-1", AppRunner.LabDataScalar("SELECT INSTRUMENT_DATA_UID FROM T_DATA"));
+            Assert.Contains("  S200-1\tP200\tS200\tbl\tkpn\tDL\n    MEM_NM\t0.5\tS", output);
+            Assert.Equal("1001-7-S100-1", AppRunner.LabDataScalar("SELECT INSTRUMENT_DATA_UID FROM T_DATA WHERE ID_NUM = 'S100-1'"));
+            // 未映射的表型代码以仪器代码写入，标准字段为空
+            Assert.Equal("XYZ||+", AppRunner.LabDataScalar("SELECT INSTRUCMENT_ANTI_CODE || '|' || STD_FIELD_CODE || '|' || TEST_RESULT FROM T_DATA_DETAILS WHERE METHOD = 'DETECT'"));
             Assert.Contains("state: Transmitting", output);
 
             AppRunner.ExecuteSql("MariaDB", "zalrerel", "UPDATE lis_result SET UpdateDate = NOW() WHERE SampleIndex = 1001 AND CARSS_ReadDate IS NOT NULL");
             Start("Zalrerel");
-            Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
-            Assert.Equal(2L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
+            Assert.Equal(2L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA"));
+            Assert.Equal(4L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_DATA_DETAILS"));
         }
 
         [Fact]

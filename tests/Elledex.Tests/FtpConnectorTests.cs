@@ -45,17 +45,19 @@ namespace Elledex.Tests
         }
 
         [Theory]
-        [InlineData(Myla, "myla1.xml", "  S200-1\tP200\tS200\tur\teco\tMYLA\n    AMK_NM\t<=2\tS\n    CIP_NM\t0.5\tI")]
-        [InlineData(Vitek2, "vitek1.xml", "  S400-2\tP400\tS400\tbl\tkpn\tVITEK2\n    AMK_NM\t<=2\tS\n    MEM_NM\t>=16\tR")]
-        public void AnXmlResultFileIsWrittenAndArchived(string code, string fileName, string rows)
+        [InlineData(Myla, "myla1.xml", "  S200-1\tP200\tS200\tur\teco\tMYLA\n    AMK_NM\t<=2\tS\n    CIP_NM\t0.5\tI", "9|w")]
+        [InlineData(Vitek2, "vitek1.xml", "  S400-2\tP400\tS400\tbl\tkpn\tVITEK2\n    AMK_NM\t<=2\tS\n    MEM_NM\t>=16\tR", "|")]
+        public void AnXmlResultFileIsWrittenAndArchived(string code, string fileName, string rows, string ageAndUnit)
         {
-            PutOnFtp(code, fileName, DataFile(fileName));
+            // 出生 60 天的患者：9 周
+            PutOnFtp(code, fileName, DataFile(fileName).Replace("19800101", DateTime.Today.AddDays(-60).ToString("yyyyMMdd")));
 
             var output = Start(code);
 
             Assert.Contains($"成功插入，类型：FTP，文件名：{fileName}。", output);
             Assert.Contains("T_DATA: 1\n" + rows, output);
             Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_INSTRUMENT_DATAFILE"));
+            Assert.Equal(ageAndUnit, AppRunner.LabDataScalar("SELECT IFNULL(PATIENT_AGE, '') || '|' || IFNULL(PATIENT_AGE_UNIT, '') FROM T_DATA"));
             Assert.True(File.Exists(Path.Combine(CompletedDir(code, "Ftp"), fileName)));
             Assert.Empty(Directory.GetFiles(Path.Combine(RawDataDir(code), "Temp")));
         }

@@ -1013,7 +1013,7 @@ namespace Elledex.InstrumentConnector.BioMerieux.MylaFTP
                 var ageInfo = GetCurrentAgeInfo(birthDate);
                 row["PATIENT_BIRTH_DATE"] = birthDate.ToString("yyyy-MM-dd");
                 row["PATIENT_AGE"] = ageInfo.age;
-                row["PATIENT_AGE_TYPE"] = ageInfo.unit;
+                row["PATIENT_AGE_UNIT"] = ageInfo.unit;
             }
 
             // ---> 各类科室以及病区
