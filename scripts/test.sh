@@ -5,4 +5,5 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 bash scripts/servers.sh
 dotnet build Elledex.slnx
-dotnet test Elledex.slnx --no-build
+# 测试在东八区运行，本机时间与 UTC 不同
+TZ=Asia/Shanghai dotnet test Elledex.slnx --no-build

@@ -59,12 +59,11 @@ namespace Elledex.Sqlite
         }
 		
 		/// <summary>
-		/// CURRENT_TIMESTAMP is UTC, unlike SqliteHelper.GetCurrentTimeStamp, which returns local
-		/// time.
+		/// Local time, as SqliteHelper.GetCurrentTimeStamp gives it.
 		/// </summary>
 		public override DateTime GetServerTime(DbTransaction aTrans)
 		{
-			return Convert.ToDateTime( NewSqlTextCommand("SELECT CURRENT_TIMESTAMP",aTrans).ExecuteScalar() );
+			return SqliteHelper.GetCurrentTimeStamp( ( aTrans?.Connection ?? Connection ) as SQLiteConnection, aTrans as SQLiteTransaction );
 		}
 	}
 }

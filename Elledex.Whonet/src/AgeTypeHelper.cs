@@ -55,8 +55,13 @@ namespace Elledex.Whonet
 
             if (double.TryParse(ageValue, out var month))
             {
-                // 168 months = 14 years, the same cut as the year branch. There is no newborn
-                // group for months, so "0m" and "1m" count as pediatric.
+                // 0 months is a newborn, as in PatTypeHelper. 168 months = 14 years, the same
+                // cut as the year branch.
+                if (month == 0)
+                {
+                    return _CODE_NEW;
+                }
+
                 if (month <= 168)
                 {
                     return _CODE_PED;

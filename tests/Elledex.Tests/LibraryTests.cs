@@ -1,3 +1,4 @@
+using Elledex.Convention.Models;
 using Elledex.Sqlite;
 using Elledex.Whonet;
 using Lanrevex.Data;
@@ -16,6 +17,7 @@ namespace Elledex.Tests
         [InlineData("", "unk")]
         [InlineData("abc", "unk")]
         [InlineData("10d", "new")]
+        [InlineData("0m", "new")]
         [InlineData("3m", "ped")]
         [InlineData("2w", "new")]
         [InlineData("0", "oth")]
@@ -25,6 +27,14 @@ namespace Elledex.Tests
         public void AgeTypeHelperGivesTheAgeCategory(string age, string expected)
         {
             Assert.Equal(expected, AgeTypeHelper.GetAgeTypeByAgeValue(age));
+        }
+
+        [Fact]
+        public void WhoDataSummaryCountsRecordsByDay()
+        {
+            var summary = new WhoDataSummary();
+            Assert.Equal(1, summary.IncDayCount(new DateTime(2025, 3, 1, 8, 0, 0)));
+            Assert.Equal(2, summary.IncDayCount(new DateTime(2025, 3, 1, 14, 30, 0)));
         }
 
         [Fact]
@@ -101,7 +111,8 @@ namespace Elledex.Tests
                 factory.FillDataTableBySqlText("SELECT CODE FROM T ORDER BY CODE", table);
                 Assert.Equal(2, table.Rows.Count);
                 Assert.Equal("kpn", table.Rows[1]["CODE"]);
-                Assert.True(factory.GetServerTime() > DateTime.MinValue);
+                // 本机时间（scripts/test.sh 在东八区运行测试）
+                Assert.InRange((factory.GetServerTime() - DateTime.Now).TotalMinutes, -1, 1);
 
                 var insert = factory.NewSqlTextCommand("INSERT INTO T VALUES (@code)");
                 factory.NewAndAddDbParameter(insert, "@code", SqlDbType.NVarChar, "007");

@@ -135,11 +135,12 @@ namespace Elledex.Convention.Models
 
         /// <summary>
         /// Counts one record for its day, then its month, then its year. Call only this, not the
-        /// lower methods as well, or the month and year counts rise twice. The day key is the full
-        /// DateTime, so any time part splits counts for the same day.
+        /// lower methods as well, or the month and year counts rise twice. The day key is the date,
+        /// without its time part.
         /// </summary>
         public int IncDayCount(DateTime aDate)
         {
+            aDate = aDate.Date;
             //当前日的份量
             if (!DataDayDistribution.ContainsKey(aDate))
             {
