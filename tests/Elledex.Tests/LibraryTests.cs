@@ -38,6 +38,18 @@ namespace Elledex.Tests
         }
 
         [Fact]
+        public void ADrugGroupLosesItsMissingShare()
+        {
+            var group = new ShangHaiOrganismDrugGroupItemAnalyzeResult { Data = new DrugGroupItemModel(), OrganismCount = 4, FilledCount = 3 };
+            var result = new ShangHaiOrganismDrugGroupAnalyzeResult { FullScore = 2 };
+            result.DrugGroupItems.Add("G1", group);
+            result.SpecialDrugGroupItems.Add("S1", group);
+
+            Assert.Equal(1.0, result.Score);
+            Assert.Contains("应扣除 0.5 分", result.GetDeductScoreCauses()[1]);
+        }
+
+        [Fact]
         public void SqliteHelperWritesAndReadsATable()
         {
             var fileName = Path.GetTempFileName();

@@ -47,7 +47,7 @@ namespace Elledex.Convention.Models
                         break;
                     }
                     else
-                        result.Add(string.Format("{0} 填写率未达到 100%，根据满分 {1} 计算，应扣除 {2} 分。", item.Value.Data.DrugNamesString, FullScore, item.Value.FilledRatio.Value * FullScore));
+                        result.Add(string.Format("{0} 填写率未达到 100%，根据满分 {1} 计算，应扣除 {2} 分。", item.Value.Data.DrugNamesString, FullScore, (1 - item.Value.FilledRatio.Value) * FullScore));
                 }
             }
 
@@ -69,7 +69,7 @@ namespace Elledex.Convention.Models
                         break;
                     }
                     else
-                        result.Add(string.Format("{0} 填写率未达到 100%，根据满分 {1} 计算，应扣除 {2} 分。", item.Value.Data.DrugNamesString, FullScore, item.Value.FilledRatio.Value * FullScore));
+                        result.Add(string.Format("{0} 填写率未达到 100%，根据满分 {1} 计算，应扣除 {2} 分。", item.Value.Data.DrugNamesString, FullScore, (1 - item.Value.FilledRatio.Value) * FullScore));
                 }
             }
 
@@ -79,8 +79,8 @@ namespace Elledex.Convention.Models
         /// <summary>
         /// Starts from FullScore and applies ordinary groups, then special groups. A null ratio or
         /// a ratio below 0.5 in any group sets the score to 0. A partial ratio from 0.5 up to below
-        /// 1 subtracts ratio * FullScore. For example, FullScore 2 and ratio 0.8 subtract 1.6,
-        /// leaving 0.4.
+        /// 1 subtracts the missing share, (1 - ratio) * FullScore. For example, FullScore 2 and
+        /// ratio 0.8 subtract 0.4, leaving 1.6.
         /// </summary>
         public double Score
         {
@@ -104,7 +104,7 @@ namespace Elledex.Convention.Models
                         }
                         else
                         {
-                            result -= (item.Value.FilledRatio.Value * FullScore);
+                            result -= ((1 - item.Value.FilledRatio.Value) * FullScore);
                             // Clamp at zero so one large deduction cannot produce a negative
                             // score. Stop, since further groups cannot lower it below zero.
                             if (result <= 0.0)
@@ -135,7 +135,7 @@ namespace Elledex.Convention.Models
                         }
                         else
                         {
-                            result -= (item.Value.FilledRatio.Value * FullScore);
+                            result -= ((1 - item.Value.FilledRatio.Value) * FullScore);
                             if (result <= 0.0)
                             {
                                 result = 0.0;
