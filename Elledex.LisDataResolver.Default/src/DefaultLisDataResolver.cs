@@ -253,11 +253,11 @@ MRSA、ESBL、克林霉素诱导试验、碳青霉烯酶耐药试验、β内酰�
                                 data.Columns.Add(column);
                             }
                         }
-                        else
+                        else if (!string.IsNullOrWhiteSpace(line))
                         {
                              // A data line with more fields than the header throws an
                              // ArgumentException. A line with fewer fields leaves the remaining
-                             // columns null. Blank lines are added as rows too.
+                             // columns null. Blank lines are skipped.
                              data.Rows.Add(line.Split(new string[] { separator }, StringSplitOptions.None));
                         }
 

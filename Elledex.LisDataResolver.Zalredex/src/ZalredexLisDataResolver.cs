@@ -176,11 +176,11 @@ namespace Elledex.LisDataResolver.Zalredex
                                 result.Columns.Add(dc);
                             }
                         }
-                        else
+                        else if (!string.IsNullOrWhiteSpace(line))
                         {
                             // Each data line fills columns by position. A line with more fields
                             // than the header makes DataTable throw, while missing trailing fields
-                            // stay null.
+                            // stay null. Blank lines are skipped.
                             result.Rows.Add(line.Split(new string[] { separator }, StringSplitOptions.None));
                         }
                         rowIndex++;

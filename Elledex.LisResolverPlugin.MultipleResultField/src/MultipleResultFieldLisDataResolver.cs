@@ -258,11 +258,11 @@ namespace Elledex.LisResolverPlugin.Default
                                 lisDataTable.Columns.Add(col);
                             }
                         }
-                        else
+                        else if (!string.IsNullOrWhiteSpace(curLine))
                         {
                             // The split fields fill columns by position. A line with more fields
                             // than there are header columns throws. A line with fewer fields
-                            // leaves the remaining columns null.
+                            // leaves the remaining columns null. Blank lines are skipped.
                             lisDataTable.Rows.Add(curLine.Split(new string[] { separator }, StringSplitOptions.None));
                         }
                         i++;

@@ -357,11 +357,11 @@ namespace Elledex.LisResolverPlugin.Default
                                 ret.Columns.Add(column);
                             }
                         }
-                        else
+                        else if (!string.IsNullOrWhiteSpace(textLine))
                         {
                             // Data lines are split the same way as the header. A line with more
                             // fields than header columns makes Rows.Add throw. A line with fewer
-                            // fields leaves the trailing columns empty.
+                            // fields leaves the trailing columns empty. Blank lines are skipped.
                             ret.Rows.Add(textLine.Split(new string[] { separator }, StringSplitOptions.None));
                         }
                         lineIndex++;

@@ -403,10 +403,10 @@ namespace Elledex.LisResolverPlugin.Zalleren
                                 rawLisDataTable.Columns.Add(dataColumn);
                             }
                         }
-                        else{
+                        else if (!string.IsNullOrWhiteSpace(lineString)){
                             // Each data line fills columns by position. A line with more fields
                             // than the header makes Rows.Add throw. A shorter line leaves the
-                            // remaining columns null, and a blank line gives one empty field.
+                            // remaining columns null, and a blank line is skipped.
                             rawLisDataTable.Rows.Add(lineString.Split(new string[] { separator }, StringSplitOptions.None));
                         }                        
                         lineIndex++;

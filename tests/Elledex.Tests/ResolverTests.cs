@@ -38,13 +38,15 @@ namespace Elledex.Tests
             Assert.Contains("Drug\t抗生素字典\t1", output);
             Assert.Contains("Organism\t细菌字典\t1", output);
             Assert.Contains("unmapped 细菌字典:\nLis\tStandard\n金葡\t\n", output);
+            // 文件末尾的空行不成为一个空的菌株
+            Assert.DoesNotContain("\n\t\t", output);
         }
 
         [Fact]
         public void DefaultResolverConvertsAFileWithMethodColumn()
         {
             var (exitCode, output) = Resolve(Default, Header + "DRUG_NAME\tMETHOD\tMIC\tKB\tETEST\n"
-                + Patients + "阿米卡星\tMIC\t2\t\t\n" + Patients + "环丙沙星\tkb\t\t25\t\n" + LineWithoutADrug + Patient2 + "美罗培南\tETEST\t\t\t0.5\n");
+                + Patients + "阿米卡星\tMIC\t2\t\t\n" + Patients + "环丙沙星\tkb\t\t25\t\n" + LineWithoutADrug + Patient2 + "美罗培南\tETEST\t\t\t0.5\n\n");
 
             Assert.True(exitCode == 0, output);
             AssertConverted(output);
@@ -56,7 +58,7 @@ namespace Elledex.Tests
         public void MultipleResultFieldResolverConvertsAFile()
         {
             var (exitCode, output) = Resolve(MultipleResultField, Header + "DRUG_NAME\tMETHOD\tMIC\tKB\tETEST\n"
-                + Patients + "阿米卡星\tMIC\t2\t\t\n" + Patients + "环丙沙星\tK-B\t\t25\t\n" + Patient2 + "美罗培南\tE-TEST\t\t\t0.5\n");
+                + Patients + "阿米卡星\tMIC\t2\t\t\n" + Patients + "环丙沙星\tK-B\t\t25\t\n" + Patient2 + "美罗培南\tE-TEST\t\t\t0.5\n\n");
 
             Assert.True(exitCode == 0, output);
             AssertConverted(output);
@@ -86,7 +88,7 @@ namespace Elledex.Tests
         public void SingleResultFieldResolverConvertsAFile()
         {
             var (exitCode, output) = Resolve(SingleResultField, Header + "DRUG_NAME\tMETHOD\tRESULT\n"
-                + Patients + "阿米卡星\tMIC\t2\n" + Patients + "环丙沙星\tKB\t25\n" + Patient2 + "美罗培南\tETEST\t0.5\n");
+                + Patients + "阿米卡星\tMIC\t2\n" + Patients + "环丙沙星\tKB\t25\n" + Patient2 + "美罗培南\tETEST\t0.5\n\n");
 
             Assert.True(exitCode == 0, output);
             AssertConverted(output);
@@ -120,7 +122,7 @@ namespace Elledex.Tests
         public void ZallerenResolverConvertsAFile(string lineWithoutADrug)
         {
             var (exitCode, output) = Resolve(Zalleren, "PATIENTID\tPATIENTNAME\tPATIENTSEX\tPATIENTAGE\tTODEPARTMENT\tSAMPLEID\tPYRQ\tSAMPLESOURCE\tORGNAME\tANTINAME\tVALUE_MIC\tVALUE_ETEST\tVALUE\n"
-                + Patients + "阿米卡星\t2\t\t\n" + Patients + "环丙沙星\t\t\t25\n" + lineWithoutADrug + Patient2 + "美罗培南\t\t0.5\t\n");
+                + Patients + "阿米卡星\t2\t\t\n" + Patients + "环丙沙星\t\t\t25\n" + lineWithoutADrug + Patient2 + "美罗培南\t\t0.5\t\n\n");
 
             Assert.True(exitCode == 0, output);
             AssertConverted(output);
@@ -132,7 +134,7 @@ namespace Elledex.Tests
         public void ZalredexResolverConvertsAGbkFile()
         {
             var (exitCode, output) = Resolve(Zalredex, (ZalredexHeader + Patients + "MIC\t阿米卡星\t2\t\t\n" + Patients + "K-B\t环丙沙星\t\t25\t\n"
-                + Patient2 + "ETEST\t美罗培南\t\t\t0.5\n").Replace('\t', '|').Replace("Zhang", "张三"), Encoding.GetEncoding(936));
+                + Patient2 + "ETEST\t美罗培南\t\t\t0.5\n\n").Replace('\t', '|').Replace("Zhang", "张三"), Encoding.GetEncoding(936));
 
             Assert.True(exitCode == 0, output);
             AssertConverted(output.Replace("张三", "Zhang"));
