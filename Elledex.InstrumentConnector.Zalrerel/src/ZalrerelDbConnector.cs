@@ -655,7 +655,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
                 var phenoCodeArray = string.IsNullOrEmpty(subItemArray[2]) ? null : subItemArray[2].Split(new[] { '&' });
 
                 // 如果样本中包含多个菌株，则每条药敏表型前包含细菌的代码
-                if (includeOrgCode)
+                if (includeOrgCode && phenoCodeArray != null)
                 {
                     var tmpArray = new string[phenoCodeArray.Length - 1];
                     Array.Copy(phenoCodeArray, 1, tmpArray, 0, phenoCodeArray.Length - 1);
@@ -670,6 +670,7 @@ namespace Elledex.InstrumentConnector.Zalrerel
                     result.Add(astPhenoResult);
                 }
                 // 如果样本中只有 1 个菌株，则每条药敏表型前不包含细菌的代码，细菌代码取第一个鉴定结果的代码
+                // An empty phenotype field also lands here, as an entry without codes.
                 else
                 {
                     var astPhenoResult = new ZalrerelAstPhenoResultModel

@@ -134,7 +134,9 @@ namespace Elledex.Tests
             Assert.Equal(1L, AppRunner.LabDataScalar("SELECT COUNT(*) FROM T_INSTRUMENT_DATAFILE"));
 
             AppRunner.ExecuteSql("MariaDB", "zalrerel", "INSERT INTO lis_application (SampleIndex, SPEC_NUM, PATIENT_ID, SendDate) VALUES (1002, 'S200', 'P200', '2025-02-06 09:00'); "
-                + "INSERT INTO lis_result (ID, SampleIndex, IdResult, AstDrugResult) VALUES (8, 1002, 'BT2,1,CARD1,大肠埃希菌,ECO,G-,纯,10^5|', '2,CARD3,AST-GN,ECO,AK,4,A,S,16&32&64,1|')");
+                // 两个鉴定结果，药敏表型为空
+                + "INSERT INTO lis_result (ID, SampleIndex, IdResult, AstDrugResult, AstPhenoResult) VALUES (8, 1002, 'BT2,1,CARD1,大肠埃希菌,ECO,G-,纯,10^5|BT3,1,CARD1,肺炎克雷伯菌,KPN,G-,纯,10^5|', "
+                + "'2,CARD3,AST-GN,ECO,AK,4,A,S,16&32&64,1|', '2,CARD3,|')");
             Start("Zalrerel");
             Assert.Equal("S100-1,S200-1", AppRunner.LabDataScalar("SELECT GROUP_CONCAT(ID_NUM) FROM (SELECT ID_NUM FROM T_DATA ORDER BY ID_NUM)"));
         }
